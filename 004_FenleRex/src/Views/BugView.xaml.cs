@@ -1,0 +1,24 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using FenleRex.Events;
+using FenleRex.Services;
+using Microsoft.Practices.Prism.Events;
+using FenleRex.Controls;
+using ActivitiesView.Entities;
+
+namespace FenleRex.Views
+{
+    [Export("BugView"), PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class BugView : AnimatedControl
+    {
+        /// <summary>
+        /// Exported as "BugView" and NonShared, so every request yields a fresh form;
+        /// InitializeComponent must run first to create the named combo boxes.
+        /// </summary>
+        public BugView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

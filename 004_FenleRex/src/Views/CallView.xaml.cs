@@ -1,0 +1,20 @@
+namespace FenleRex.Views {
+	using System.ComponentModel.Composition;
+	using System.Windows;
+	using System.Windows.Controls;
+	using FenleRex.Events;
+	using FenleRex.Services;
+	using Microsoft.Practices.Prism.Events;
+	using FenleRex.Controls;
+
+	[Export("CallView"), PartCreationPolicy(CreationPolicy.NonShared)]
+	public partial class CallView : AnimatedControl {
+		/// <summary>
+		/// MEF builds this view by the contract name "CallView"; NonShared gives each import a new
+		/// instance, so two open call screens never share field state.
+		/// </summary>
+		public CallView() {
+			this.InitializeComponent();
+		}
+	}
+}

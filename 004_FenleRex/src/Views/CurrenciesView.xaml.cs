@@ -1,0 +1,24 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using FenleRex.Events;
+using FenleRex.Services;
+using Microsoft.Practices.Prism.Events;
+using FenleRex.Controls;
+
+
+namespace FenleRex.Views
+{
+    [Export("CurrenciesView"), PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class CurrenciesView : AnimatedControl
+    {
+        /// <summary>
+        /// Exported as "CurrenciesView" and NonShared; each import gets its own instance, whose
+        /// markup currently holds only an empty Grid.
+        /// </summary>
+        public CurrenciesView()
+        {
+            this.InitializeComponent();            
+        }
+    }
+}

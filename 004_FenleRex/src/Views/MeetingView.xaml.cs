@@ -1,0 +1,30 @@
+using System.Windows.Media.Animation;
+using System.ComponentModel.Composition;
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.Prism.Commands;
+using Microsoft.Practices.ServiceLocation;
+using Microsoft.Practices.Prism.MefExtensions;
+
+using System.Windows;
+using FenleRex.Shared.Controllers;
+
+using FenleRex.Shared.DTO;
+
+using System.ComponentModel.DataAnnotations;
+using FenleRex.Controls;
+
+namespace FenleRex.Views
+{
+    [Export("MeetingView"), PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.NonShared)]
+    public partial class MeetingView : AnimatedControl
+    {
+        /// <summary>
+        /// Each resolve builds a fresh panel, so fields start empty every time. Named controls such
+        /// as txtSubject and dpStartDate are null until InitializeComponent runs.
+        /// </summary>
+        public MeetingView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
