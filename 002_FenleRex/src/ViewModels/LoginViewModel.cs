@@ -10,7 +10,7 @@ using FenleRex.Properties;
 using FenleRex.Web.Models;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Windows;
 using FenleRex.Views;
 using System.Linq;

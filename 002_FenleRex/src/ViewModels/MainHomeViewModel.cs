@@ -11,7 +11,7 @@ using Microsoft.Practices.Prism.Regions;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace FenleRex.ViewModels
 {

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Xml.Linq;
 
 using FenleRex.Context;
-using FenleRex.Controls.Toolkit;
 using FenleRex.Base;
 using FenleRex.Helpers;
 using FenleRex.Properties;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.ViewModel;
 
 using FenleRex.Base;
 using FenleRex.Helpers;

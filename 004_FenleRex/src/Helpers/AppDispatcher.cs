@@ -6,7 +6,7 @@ using System.Windows.Threading;
 using FenleRex.Context;
 using FenleRex.Web.Models;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace FenleRex.Helpers
 {

@@ -6,7 +6,7 @@ using Microsoft.Practices.Prism;
 using FenleRex.Context;
 using FenleRex.Helpers;
 using FenleRex.Properties;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Blacklight.Controls.Calendar.Services;
 using Blacklight.Controls.Calendar.ViewModels;
 using Microsoft.Practices.Prism.Regions;

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using System;
 using FenleRex.Web.Models;
-using FenleRex.Web.Services;
 using Blacklight.Controls;
 using FenleRex.Context;
 using Blacklight.Controls.Schedule;
 using FenleRex.Controls;
 using System.Windows.Controls;
-using System.ServiceModel.DomainServices.Client;
 
 namespace FenleRex.Helpers
 {

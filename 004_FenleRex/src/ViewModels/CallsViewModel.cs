@@ -12,13 +12,10 @@ using Microsoft.Practices.Prism.Commands;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Microsoft.Practices.Prism.ViewModel;
 using System.ComponentModel.DataAnnotations;
-using System.Windows.Browser;
-using FenleRex.Resources;
 using Microsoft.Practices.Prism.Regions;
 using System.ComponentModel.Composition;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Xml.Linq;
 
 namespace FenleRex.ViewModels

@@ -4,13 +4,11 @@ using Microsoft.Practices.Prism.Commands;
 using System.Windows.Input;
 using System.Windows.Data;
 using FenleRex.Base;
-using FenleRex.Web.Services;
 using FenleRex.Context;
 using FenleRex.Web.Models;
 using System.Linq.Expressions;
-using System.ServiceModel.DomainServices.Client;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using FenleRex.Helpers;
 using FenleRex.Properties;
 

@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
 using FenleRex.Context;
-using FenleRex.Events;
 using FenleRex.Helpers;
 using FenleRex.Properties;
 using FenleRex.Web.Models;

@@ -3,7 +3,6 @@ using FenleRex.Helpers;
 using FenleRex.Properties;
 using FenleRex.Web.Models;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
 using System;
 using System.Collections.Generic;

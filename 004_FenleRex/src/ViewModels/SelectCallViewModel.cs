@@ -10,7 +10,6 @@ using FenleRex.Base;
 using FenleRex.Context;
 using FenleRex.Helpers;
 using FenleRex.Properties;
-using FenleRex.Shared;
 using FenleRex.Web.Models;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Xml.Linq;
 using FenleRex.Base;
 using FenleRex.Context;
-using FenleRex.DataService;
 using FenleRex.Helpers;
 using FenleRex.Web.Models;
 using Microsoft.Practices.Prism.Commands;

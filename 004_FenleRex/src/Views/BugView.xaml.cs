@@ -1,11 +1,7 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using FenleRex.Events;
-using FenleRex.Services;
-using Microsoft.Practices.Prism.Events;
 using FenleRex.Controls;
-using ActivitiesView.Entities;
 
 namespace FenleRex.Views
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.ComponentModel.Composition;
-using Microsoft.Practices.Prism.ViewModel;
 using FenleRex.Controls;
 namespace FenleRex.Views
 {

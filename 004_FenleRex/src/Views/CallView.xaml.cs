@@ -2,9 +2,6 @@ namespace FenleRex.Views {
 	using System.ComponentModel.Composition;
 	using System.Windows;
 	using System.Windows.Controls;
-	using FenleRex.Events;
-	using FenleRex.Services;
-	using Microsoft.Practices.Prism.Events;
 	using FenleRex.Controls;
 
 	[Export("CallView"), PartCreationPolicy(CreationPolicy.NonShared)]

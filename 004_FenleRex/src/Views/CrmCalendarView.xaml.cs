@@ -3,9 +3,8 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using FenleRex.Controls;
-using FenleRex.Modules.Module1.ViewModels;
 using Microsoft.Practices.Prism.Regions;
 
 namespace FenleRex.Views

@@ -1,9 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using FenleRex.Events;
-using FenleRex.Services;
-using Microsoft.Practices.Prism.Events;
 using FenleRex.Controls;
 
 

@@ -2,13 +2,11 @@ using System.Windows.Media.Animation;
 using System.ComponentModel.Composition;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Practices.Prism.MefExtensions;
 
 using System.Windows;
-using FenleRex.Shared.Controllers;
 
-using FenleRex.Shared.DTO;
 
 using System.ComponentModel.DataAnnotations;
 using FenleRex.Controls;

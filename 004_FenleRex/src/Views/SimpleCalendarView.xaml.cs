@@ -4,7 +4,7 @@ using FenleRex.Controls;
 using System.ComponentModel.Composition;
 using FenleRex.Helpers;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace FenleRex.Views
 {

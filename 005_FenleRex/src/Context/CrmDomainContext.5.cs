@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations;
 using FenleRex.Helpers;
 using FenleRex.Web.Models;
 using System.Data.Entity;
-using CommonServiceLocator = Microsoft.Practices.ServiceLocation.ServiceLocator;
 
 namespace FenleRex.Context
 {

@@ -1,6 +1,6 @@
 using System.Linq;
-using System.Data.Objects;
-using System.Data.Objects.DataClasses;
+using System.Data.Entity.Core.Objects;
+using System.Data.Entity.Core.Objects.DataClasses;
 using System.Linq.Expressions;
 using FenleRex.Web.Models;
 using FenleRex.Helpers;

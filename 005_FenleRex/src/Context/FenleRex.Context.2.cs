@@ -2,7 +2,7 @@ namespace FenleRex.Context
 {
     using System.Data;
     using System.Data.Entity;
-    using System.Data.Objects;
+    using System.Data.Entity.Core.Objects;
     using System.Data.EntityClient;
     using System.ComponentModel.DataAnnotations;
     using System;
@@ -10,7 +10,6 @@ namespace FenleRex.Context
     using FenleRex.Web.Models;
     using FenleRex.Web;
     using System.Security.Cryptography;
-    using FenleRex.Security;
     using FenleRex.Helpers;
 
 

@@ -2,7 +2,7 @@ using FenleRex.Context;
 using FenleRex.Properties;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
