@@ -788,7 +788,7 @@ namespace FenleRex.ViewModels
             Title = webItem.Title;
             Department = webItem.Department;
             ReportsTo = webItem.ReportsTo;
-            DoNotCall = (bool)webItem.DoNotCall;
+            DoNotCall = webItem.DoNotCall == true;
             PhoneWork = webItem.PhoneWork;
             PhoneOther = webItem.PhoneOther;
             PhoneMobile = webItem.PhoneMobile;

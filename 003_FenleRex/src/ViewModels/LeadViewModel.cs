@@ -1080,9 +1080,8 @@ namespace FenleRex.ViewModels
             this.PhoneMobile = this.webItem.PhoneMobile;
             this.PhoneHome = this.webItem.PhoneHome;
             this.PhoneFax = this.webItem.PhoneFax;
-            // This cast throws if the server sends a null DoNotCall, so the loaded item must
-            // always carry a value.
-            this.DoNotCall = (bool)this.webItem.DoNotCall;
+            // A null DoNotCall (the column allows it) reads as unchecked.
+            this.DoNotCall = this.webItem.DoNotCall == true;
             this.AssignedTo = this.webItem.AssignedTo;
             this.PrimaryStreet = this.webItem.PrimaryStreet;
             this.PrimaryCity = this.webItem.PrimaryCity;
