@@ -470,7 +470,15 @@ namespace FenleRex.Context
                    select new SelectLeadInfo
                    {
                        Id = l.id,
-                       FullName = ((l.first_name ?? "") + " " + (l.last_name ?? "")).Trim()
+                       FullName = ((l.first_name ?? "") + " " + (l.last_name ?? "")).Trim(),
+                       Status = l.status,
+                       AccountName = l.account_name,
+                       EmailAddress = (from er in ObjectContext.email_addr_bean_rel
+                                       join e in ObjectContext.email_addresses on er.email_address_id equals e.id
+                                       where er.bean_id == l.id && er.bean_module == "Leads" && er.deleted == false && e.deleted == false
+                                       orderby er.primary_address descending
+                                       select e.email_address).FirstOrDefault(),
+                       User = ObjectContext.users.Where(u => u.id == l.assigned_user_id).Select(u => u.user_name).FirstOrDefault()
                    };
         }
 
@@ -602,7 +610,12 @@ namespace FenleRex.Context
                    select new SelectOpportunityInfo
                    {
                        Id = r.Opportunity.id,
-                       OpportunityName = r.Opportunity.name
+                       OpportunityName = r.Opportunity.name,
+                       AccountName = r.AccountName,
+                       SalesStage = r.Opportunity.sales_stage,
+                       AmountUSD = r.Opportunity.amount_usdollar,
+                       CloseDate = r.Opportunity.date_closed,
+                       User = ObjectContext.users.Where(u => u.id == r.Opportunity.assigned_user_id).Select(u => u.user_name).FirstOrDefault()
                    };
         }
 
