@@ -1,0 +1,131 @@
+using System.Linq;
+using System.Windows.Data;
+using System.Windows.Input;
+using FenleRex.ViewModels;
+using Xunit;
+
+namespace FenleRex.Tests
+{
+    /// <summary>
+    /// Sales screens (jobs 12-22): the criteria a list or picker view model builds, read back as
+    /// the WHERE of the query its paging source calls by name (SQL text from EF6, no server).
+    /// </summary>
+    public class SalesTests
+    {
+        /// <summary>
+        /// Runs a view model's search and returns the criteria it handed to its paging source. The
+        /// load that follows needs a database server, which this machine has not.
+        /// </summary>
+        private static string Search(ICommand search, object data)
+        {
+            Record.Exception(() => search.Execute(null));
+            return (string)((PagedCollectionView)data).QueryParameters.Single(p => p.ParameterName == "searchCriteria").Value;
+        }
+
+        [Fact]
+        public void AccountsAdvancedSearchFiltersOnlyTheFieldsGiven()
+        {
+            var vm = new AccountsViewModel { SelectedIndex = 1, AccountName2 = "Acme", City = "Paris", AnyEmail = "sales@", AccountType = "Customer" };
+            string sql = TestDb.NewContext().GetAccountInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+
+            Assert.Contains("[name] LIKE", sql);
+            Assert.Contains("[billing_address_city] LIKE", sql);
+            Assert.Contains("[shipping_address_city] LIKE", sql);
+            Assert.Contains("[email_addresses]", sql);
+            Assert.Contains("[account_type] =", sql);
+            Assert.DoesNotContain("[website] LIKE", sql);
+            Assert.DoesNotContain("[industry] =", sql);
+            Assert.DoesNotContain("[assigned_user_id] =", sql);
+        }
+
+        [Fact]
+        public void FirstLoadAndUnreadableCriteriaGiveTheWholeList()
+        {
+            var ctx = TestDb.NewContext();
+            Assert.DoesNotContain("LIKE", ctx.GetAccountInfo("").ToString());
+            Assert.DoesNotContain("LIKE", ctx.GetLeadInfo("<Criteria><Data").ToString());
+        }
+
+        [Fact]
+        public void ContactsSearchByAccountNameGoesThroughTheLiveAccountLink()
+        {
+            var vm = new ContactsViewModel { SelectedIndex = 0, AccountName1 = "Acme" };
+            string sc = Search(vm.SearchCommand, vm.Data);
+            var ctx = TestDb.NewContext();
+            string sql = ctx.GetContactInfo(sc).ToString();
+
+            Assert.Contains("[accounts_contacts]", sql);
+            Assert.Matches(@"\[Extent\d\]\.\[name\] LIKE", sql);
+            Assert.DoesNotContain("[first_name] LIKE", sql);
+            // The CSV export runs the same filter.
+            Assert.Matches(@"\[Extent\d\]\.\[name\] LIKE", ((IQueryable)ctx.GetContactExport(sc)).ToString());
+        }
+
+        [Fact]
+        public void DoNotCallFiltersOnlyOnYesOrNo()
+        {
+            var ctx = TestDb.NewContext();
+            Assert.Contains("[do_not_call] =", ctx.GetContactInfo("<Criteria><Data SelectedIndex=\"1\" DoNotCall=\"Yes\"/></Criteria>").ToString());
+            Assert.DoesNotContain("[do_not_call] =", ctx.GetLeadInfo("<Criteria><Data SelectedIndex=\"1\" DoNotCall=\"\"/></Criteria>").ToString());
+        }
+
+        [Fact]
+        public void LeadsQuickSearchFiltersNameAndLeadSource()
+        {
+            var vm = new LeadsViewModel { SelectedIndex = 0, FirstName1 = "Ann", LeadSource1 = "Cold Call" };
+            string sql = TestDb.NewContext().GetLeadInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+
+            Assert.Contains("[first_name] LIKE", sql);
+            Assert.Contains("[lead_source] =", sql);
+            Assert.DoesNotContain("[last_name] LIKE", sql);
+        }
+
+        [Fact]
+        public void OpportunitiesSearchRefusesAnAmountThatIsNoNumber()
+        {
+            var vm = new OpportunitiesViewModel { SelectedIndex = 1, Amount = "lots" };
+            Assert.Equal("", Search(vm.SearchCommand, vm.Data));
+            Assert.True(vm.HasErrors);
+
+            vm.Amount = "1000";
+            string sql = TestDb.NewContext().GetOpportunityInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+            Assert.Contains("[amount] =", sql);
+            Assert.Contains("[accounts_opportunities]", sql);
+        }
+
+        [Fact]
+        public void CampaignsNoneChoiceIsNoFilter()
+        {
+            var vm = new CampaignsViewModel { SelectedIndex = 1, CampaignName2 = "Spring", Status = "---None---", CampaignType = "Email" };
+            string sql = TestDb.NewContext().GetCampaignInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+
+            Assert.Contains("[name] LIKE", sql);
+            Assert.Contains("[campaign_type] =", sql);
+            Assert.DoesNotContain("[status] =", sql);
+        }
+
+        [Fact]
+        public void PickersSearchTheirOwnQueries()
+        {
+            var ctx = TestDb.NewContext();
+
+            var account = new SelectAccountViewModel { City = "Paris" };
+            Assert.Contains("[shipping_address_city] LIKE", ctx.GetAccountInfo(Search(account.SearchCommand, account.Data)).ToString());
+
+            var user = new SelectUserViewModel { GroupUser = true };
+            Assert.Contains("[is_group] =", ctx.GetSelectUserInfo(Search(user.SearchCommand, user.Data)).ToString());
+
+            var lead = new SelectLeadViewModel { Status = "New" };
+            Assert.Contains("[status] =", ctx.GetSelectLeadInfo(Search(lead.SearchCommand, lead.Data)).ToString());
+
+            var opportunity = new SelectOpportunityViewModel { SalesStage = "Prospecting" };
+            Assert.Contains("[sales_stage] =", ctx.GetSelectOpportunityInfo(Search(opportunity.SearchCommand, opportunity.Data)).ToString());
+
+            var contact = new SelectContactViewModel { LastName = "Smith" };
+            Assert.Contains("[last_name] LIKE", ctx.GetContactInfo(Search(contact.SearchCommand, contact.Data)).ToString());
+
+            var campaign = new SelectCampaignViewModel { CampaignType = "Email" };
+            Assert.Contains("[campaign_type] =", ctx.GetCampaignInfo(Search(campaign.SearchCommand, campaign.Data)).ToString());
+        }
+    }
+}
