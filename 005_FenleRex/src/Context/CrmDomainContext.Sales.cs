@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+using FenleRex.Helpers;
 using FenleRex.Web.Models;
 
 namespace FenleRex.Context
@@ -568,7 +569,10 @@ namespace FenleRex.Context
             DateTime date;
             if ((v = Criterion(c, "CloseDate")) != null && DateTime.TryParse(v, CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
             {
-                DateTime from = date.Date, to = date.Date.AddDays(1);
+                // The form stores the close date as the UTC time of local midnight, so the local
+                // day is searched as its UTC range.
+                DateTime from = DateTimeHelper.ConvertToUtcDateTime(date.Date) ?? date.Date;
+                DateTime to = DateTimeHelper.ConvertToUtcDateTime(date.Date.AddDays(1)) ?? date.Date.AddDays(1);
                 q = q.Where(r => r.Opportunity.date_closed >= from && r.Opportunity.date_closed < to);
             }
             double probability;
