@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using FenleRex.Controls;
 using System.ComponentModel.Composition;
 using FenleRex.Helpers;
+using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using CommonServiceLocator;
 
