@@ -26,7 +26,7 @@ namespace FenleRex.Context
             // deleted are matched, so a user whose link was soft-deleted gets a new calls_users
             // row instead of having the old one revived.
             var currentCallsUser = this.ObjectContext.calls_users
-                .FirstOrDefault(c => c.deleted == false
+                .FirstLocalOrDefault(c => c.deleted == false
                     && c.call_id == item.Id
                     && c.user_id == item.ModifiedUserId);
 
@@ -49,12 +49,12 @@ namespace FenleRex.Context
             }
 
             // The assigned user gets a visibility link too, but only when an assigned user is set.
-            // When the assigned user is the modifying user, the lookup finds the row saved just
+            // When the assigned user is the modifying user, the lookup finds the row queued just
             // above and only refreshes it.
             if (!string.IsNullOrWhiteSpace(call.assigned_user_id))
             {
                 currentCallsUser = this.ObjectContext.calls_users
-                    .FirstOrDefault(c => c.deleted == false
+                    .FirstLocalOrDefault(c => c.deleted == false
                         && c.call_id == item.Id
                         && c.user_id == call.assigned_user_id);
 
@@ -85,7 +85,7 @@ namespace FenleRex.Context
                 // Unlike the users lookup, this one ignores the deleted flag. A link soft-deleted
                 // with the call is reused and revived here instead of being duplicated.
                 var callsContact = this.ObjectContext.calls_contacts
-                    .FirstOrDefault(c => c.call_id == item.Id
+                    .FirstLocalOrDefault(c => c.call_id == item.Id
                         && c.contact_id == call.parent_id);
 
                 if (callsContact == null)
@@ -113,7 +113,7 @@ namespace FenleRex.Context
                 // As with contacts, the deleted flag is ignored, so an earlier soft-deleted link
                 // for this lead is brought back.
                 var callsLead = this.ObjectContext.calls_leads
-                    .FirstOrDefault(c => c.call_id == item.Id
+                    .FirstLocalOrDefault(c => c.call_id == item.Id
                         && c.lead_id == call.parent_id);
 
                 if (callsLead == null)
@@ -154,7 +154,7 @@ namespace FenleRex.Context
             // and lead rules. The one difference is that an existing user link keeps its required
             // value here.
             var currentCallsUser = this.ObjectContext.calls_users
-                .FirstOrDefault(c => c.deleted == false
+                .FirstLocalOrDefault(c => c.deleted == false
                     && c.call_id == item.Id
                     && c.user_id == item.ModifiedUserId);
 
@@ -176,7 +176,7 @@ namespace FenleRex.Context
             if (!string.IsNullOrWhiteSpace(currentItem.assigned_user_id))
             {
                 currentCallsUser = this.ObjectContext.calls_users
-                    .FirstOrDefault(c => c.deleted == false
+                    .FirstLocalOrDefault(c => c.deleted == false
                         && c.call_id == item.Id
                         && c.user_id == currentItem.assigned_user_id);
 
@@ -203,7 +203,7 @@ namespace FenleRex.Context
             if (currentItem.parent_type == "Contact")
             {
                 var callsContact = this.ObjectContext.calls_contacts
-                    .FirstOrDefault(c => c.call_id == item.Id
+                    .FirstLocalOrDefault(c => c.call_id == item.Id
                         && c.contact_id == currentItem.parent_id);
 
                 if (callsContact == null)
@@ -226,7 +226,7 @@ namespace FenleRex.Context
             if (currentItem.parent_type == "Lead")
             {
                 var callsLead = this.ObjectContext.calls_leads
-                    .FirstOrDefault(c => c.call_id == item.Id
+                    .FirstLocalOrDefault(c => c.call_id == item.Id
                         && c.lead_id == currentItem.parent_id);
 
                 if (callsLead == null)

@@ -397,7 +397,7 @@ namespace FenleRex.Context
         {
             // Every row in the tracker category is returned, including the Tracker switch and
             // prune_interval.
-            string query = "SELECT name, value FROM config WHERE category = 'tracker';";
+            string query = "SELECT category, name, value FROM config WHERE category = 'tracker';";
 
             IEnumerable<ConfigInfo> settings = ObjectContext.Database.SqlQuery<ConfigInfo>(query);
 

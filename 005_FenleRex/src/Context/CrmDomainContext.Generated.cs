@@ -81,11 +81,9 @@ namespace FenleRex.Context
             ObjectContext.Insert(entity);
             // Only live links count here; a soft-deleted link for the same user is not found, so a
             // fresh row with a new Guid is added beside it and the old row stays deleted.
-            meetings_user meetingsUser = (from c in ObjectContext.meetings_users
-                                          where !c.deleted
+            meetings_user meetingsUser = ObjectContext.meetings_users.FirstLocalOrDefault(c => !c.deleted
                                           && c.meeting_id == item.Id
-                                          && c.user_id == item.ModifiedUserId
-                                          select c).FirstOrDefault();
+                                          && c.user_id == item.ModifiedUserId);
             // The editing user is always attached to the meeting, either as a new link or by
             // re-accepting an existing one.
             if (meetingsUser == null)
@@ -112,11 +110,9 @@ namespace FenleRex.Context
             {
                 // When the assigned user is the editing user, the row inserted or updated just
                 // above is matched here, so no duplicate link is created for one person.
-                meetingsUser = (from c in ObjectContext.meetings_users
-                                where !c.deleted
+                meetingsUser = ObjectContext.meetings_users.FirstLocalOrDefault(c => !c.deleted
                                 && c.meeting_id == item.Id
-                                && c.user_id == entity.assigned_user_id
-                                select c).FirstOrDefault();
+                                && c.user_id == entity.assigned_user_id);
                 if (meetingsUser == null)
                 {
                     meetingsUser = new meetings_user();
@@ -143,10 +139,8 @@ namespace FenleRex.Context
                 // Unlike the user lookups, this query does not filter on deleted, so a
                 // soft-deleted link is found and revived in the else branch instead of a new row
                 // being added.
-                meetings_contact meetingsContact = (from c in ObjectContext.meetings_contacts
-                                                    where c.meeting_id == item.Id
-                                                    && c.contact_id == entity.parent_id
-                                                    select c).FirstOrDefault();
+                meetings_contact meetingsContact = ObjectContext.meetings_contacts.FirstLocalOrDefault(c => c.meeting_id == item.Id
+                                                    && c.contact_id == entity.parent_id);
                 if (meetingsContact == null)
                 {
                     meetingsContact = new meetings_contact();
@@ -172,10 +166,8 @@ namespace FenleRex.Context
             {
                 // This lookup also matches soft-deleted rows, which are revived below rather than
                 // duplicated.
-                meetings_lead meetingsLead = (from c in ObjectContext.meetings_leads
-                                              where c.meeting_id == item.Id
-                                              && c.lead_id == entity.parent_id
-                                              select c).FirstOrDefault();
+                meetings_lead meetingsLead = ObjectContext.meetings_leads.FirstLocalOrDefault(c => c.meeting_id == item.Id
+                                              && c.lead_id == entity.parent_id);
                 if (meetingsLead == null)
                 {
                     meetingsLead = new meetings_lead();
@@ -204,11 +196,9 @@ namespace FenleRex.Context
             // The link steps below repeat InsertMeetingItem so that editing a meeting also adds
             // links for a newly assigned user or a changed parent; links to an earlier parent or
             // assigned user are left in place.
-            meetings_user meetingsUser = (from c in ObjectContext.meetings_users
-                                          where !c.deleted
+            meetings_user meetingsUser = ObjectContext.meetings_users.FirstLocalOrDefault(c => !c.deleted
                                           && c.meeting_id == item.Id
-                                          && c.user_id == item.ModifiedUserId
-                                          select c).FirstOrDefault();
+                                          && c.user_id == item.ModifiedUserId);
             if (meetingsUser == null)
             {
                 meetingsUser = new meetings_user();
@@ -228,11 +218,9 @@ namespace FenleRex.Context
             // previously assigned user is not removed.
             if (!string.IsNullOrWhiteSpace(currentItem.assigned_user_id))
             {
-                meetingsUser = (from c in ObjectContext.meetings_users
-                                where !c.deleted
+                meetingsUser = ObjectContext.meetings_users.FirstLocalOrDefault(c => !c.deleted
                                 && c.meeting_id == item.Id
-                                && c.user_id == currentItem.assigned_user_id
-                                select c).FirstOrDefault();
+                                && c.user_id == currentItem.assigned_user_id);
                 if (meetingsUser == null)
                 {
                     meetingsUser = new meetings_user();
@@ -252,10 +240,8 @@ namespace FenleRex.Context
 
             if (currentItem.parent_type == "Contact")
             {
-                meetings_contact meetingsContact = (from c in ObjectContext.meetings_contacts
-                                                    where c.meeting_id == item.Id
-                                                    && c.contact_id == currentItem.parent_id
-                                                    select c).FirstOrDefault();
+                meetings_contact meetingsContact = ObjectContext.meetings_contacts.FirstLocalOrDefault(c => c.meeting_id == item.Id
+                                                    && c.contact_id == currentItem.parent_id);
                 if (meetingsContact == null)
                 {
                     meetingsContact = new meetings_contact();
@@ -275,10 +261,8 @@ namespace FenleRex.Context
 
             if (currentItem.parent_type == "Lead")
             {
-                meetings_lead meetingsLead = (from c in ObjectContext.meetings_leads
-                                              where c.meeting_id == item.Id
-                                              && c.lead_id == currentItem.parent_id
-                                              select c).FirstOrDefault();
+                meetings_lead meetingsLead = ObjectContext.meetings_leads.FirstLocalOrDefault(c => c.meeting_id == item.Id
+                                              && c.lead_id == currentItem.parent_id);
                 if (meetingsLead == null)
                 {
                     meetingsLead = new meetings_lead();

@@ -3,7 +3,6 @@ namespace FenleRex.Context
     using System.Data;
     using System.Data.Entity;
     using System.Data.Entity.Core.Objects;
-    using System.Data.EntityClient;
     using System.ComponentModel.DataAnnotations;
     using System;
     using System.Linq;

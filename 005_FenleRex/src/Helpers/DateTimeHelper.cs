@@ -331,7 +331,7 @@ namespace FenleRex.Helpers
 		/// </summary>
 		/// <param name="dateTime"></param>
 		/// <returns></returns>
-		public static string ConvertToSqlDateTimeString(DateTime? dateTime)
+		public static string ConvertToSqlDateTimeString(this DateTime? dateTime)
 		{
 			// A null value gives an empty string, not a SQL literal.
 			string sqlDateTimeString = string.Empty;

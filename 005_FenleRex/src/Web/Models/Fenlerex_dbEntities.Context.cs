@@ -14,7 +14,6 @@ namespace FenleRex.Web.Models
     
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            modelBuilder.Conventions.Remove<IncludeMetadataConvention>();
         }
     
         public DbSet<account> accounts { get; set; }
