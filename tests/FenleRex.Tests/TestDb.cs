@@ -1,0 +1,54 @@
+using System.Data.Common;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Data.Entity.SqlServer;
+using System.Reflection;
+using FenleRex.Context;
+using FenleRex.Web.Models;
+
+namespace FenleRex.Tests
+{
+    /// <summary>
+    /// Test helper: a CrmDomainContext whose EF6 model is built for SQL Server without a server.
+    /// App.config names TestDbConfiguration as EF's configuration, which gives the provider
+    /// manifest token "2008" instead of asking the server, so the connection string in App.config
+    /// is never opened. A query's SQL text is then its ToString().
+    /// </summary>
+    public static class TestDb
+    {
+        public static CrmDomainContext NewContext()
+        {
+            return new CrmDomainContext();
+        }
+
+        /// <summary>
+        /// The context's own Fenlerex_dbEntities (its private ObjectContext).
+        /// </summary>
+        public static Fenlerex_dbEntities Entities(CrmDomainContext context)
+        {
+            var property = typeof(CrmDomainContext).GetProperty("ObjectContext", BindingFlags.Instance | BindingFlags.NonPublic);
+            return (Fenlerex_dbEntities)property.GetValue(context, null);
+        }
+    }
+
+    /// <summary>
+    /// EF6 configuration of the tests (named in App.config): SQL Server provider, fixed manifest
+    /// token.
+    /// </summary>
+    public class TestDbConfiguration : DbConfiguration
+    {
+        public TestDbConfiguration()
+        {
+            SetProviderServices(SqlProviderServices.ProviderInvariantName, SqlProviderServices.Instance);
+            SetManifestTokenResolver(new FixedTokenResolver());
+        }
+
+        private class FixedTokenResolver : IManifestTokenResolver
+        {
+            public string ResolveManifestToken(DbConnection connection)
+            {
+                return "2008";
+            }
+        }
+    }
+}
