@@ -837,3 +837,14 @@ CREATE TABLE config (
     name nvarchar(32) NULL,
     value nvarchar(max) NULL
 );
+
+-- The first user, so that somebody can log in: user name admin, password admin (change it under
+-- My Account). user_hash is AppHelper.GetPasswordHash("admin"): MD5 of the UTF-8 bytes, lowercase hex.
+INSERT INTO users (id, deleted, created_by, date_entered, modified_user_id, date_modified, user_name, user_hash,
+    first_name, last_name, status, employee_status, is_admin, is_group, portal_only, sugar_login, receive_notifications)
+VALUES ('1', 0, '1', SYSUTCDATETIME(), '1', SYSUTCDATETIME(), 'admin', '21232f297a57a5a743894a0e4a801fc3',
+    NULL, 'Administrator', 'Active', 'Active', 1, 0, 0, 1, 1);
+
+-- Tracking starts switched off (a 'Tracker' row in category 'tracker'); the tracker settings
+-- screen turns it on by removing this row.
+INSERT INTO config (category, name, value) VALUES ('tracker', 'Tracker', '1');

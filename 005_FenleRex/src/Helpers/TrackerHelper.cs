@@ -79,6 +79,8 @@ namespace FenleRex.Helpers
                 return;
 
             string init = null;            
+            // Tracking is on unless a 'Tracker' row switches it off, as UpdateTrackerSettings stores it.
+            TrackerEnabled = true;
             foreach (TrackerSettingsInfo item in items)
             {
                 switch (item.Name)
