@@ -89,7 +89,7 @@ namespace FenleRex.Helpers
 		/// </summary>
 		/// <param name="utcDateTime"></param>
 		/// <returns></returns>
-		public static DateTime? ConvertToLocalDateTime(DateTime utcDateTime)
+		public static DateTime? ConvertToLocalDateTime(this DateTime utcDateTime)
 		{
 			try
 			{

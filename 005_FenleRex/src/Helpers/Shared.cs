@@ -853,7 +853,7 @@ namespace FenleRex.Helpers
         /// Unlike the other checks, a blank value counts as invalid here, and so does the None
         /// placeholder, so an unselected combo box fails as a required field.
         /// </summary>
-        public static bool IsComboInvalid(string value)
+        public static bool IsComboInvalid(this string value)
         {
             if (string.IsNullOrWhiteSpace(value) || value == None)
             {

@@ -42,7 +42,7 @@ namespace FenleRex.Helpers
         }
 
         public static void SetTracker(CrmDomainContext context, string moduleName, string itemId, string itemSummary, string action,
-                                        bool? visible)
+                                        bool? visible = null)
         {
             if (!TrackerEnabled || context == null)
                 return;
