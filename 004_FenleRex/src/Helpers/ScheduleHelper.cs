@@ -3,7 +3,6 @@ using System;
 using FenleRex.Web.Models;
 using Blacklight.Controls;
 using FenleRex.Context;
-using Blacklight.Controls.Schedule;
 using FenleRex.Controls;
 using System.Windows.Controls;
 
