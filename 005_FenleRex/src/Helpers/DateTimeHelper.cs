@@ -89,7 +89,7 @@ namespace FenleRex.Helpers
 		/// </summary>
 		/// <param name="utcDateTime"></param>
 		/// <returns></returns>
-		public static DateTime? ConvertToLocalDateTime(DateTime utcDateTime)
+		public static DateTime? ConvertToLocalDateTime(this DateTime utcDateTime)
 		{
 			try
 			{
@@ -331,7 +331,7 @@ namespace FenleRex.Helpers
 		/// </summary>
 		/// <param name="dateTime"></param>
 		/// <returns></returns>
-		public static string ConvertToSqlDateTimeString(DateTime? dateTime)
+		public static string ConvertToSqlDateTimeString(this DateTime? dateTime)
 		{
 			// A null value gives an empty string, not a SQL literal.
 			string sqlDateTimeString = string.Empty;
