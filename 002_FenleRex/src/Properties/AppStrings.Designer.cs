@@ -502,6 +502,15 @@ namespace FenleRex.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to the campaign.
+        /// </summary>
+        public static string CampaignLogComment {
+            get {
+                return ResourceManager.GetString("CampaignLogComment", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Campaign Name.
         /// </summary>
         public static string CampaignName {

@@ -1271,7 +1271,7 @@ namespace FenleRex.ViewModels
             TickerSymbol = webItem.TickerSymbol;
             PhoneOther = webItem.PhoneOther;
 
-            // The parent account id is shown as MemberOf, and it is saved back to ParentId in
+            // The parent account's name is shown as MemberOf, and it is saved back to ParentId in
             // MapToEntity.
             MemberOf = webItem.ParentId;
             Employees = webItem.Employees;

@@ -74,8 +74,9 @@ namespace FenleRex.Context
             entity.phone_fax = item.PhoneFax;
             entity.ticker_symbol = item.TickerSymbol;
             entity.phone_alternate = item.PhoneOther;
-            // ParentId is the id of the parent account, kept as given.
-            entity.parent_id = item.ParentId;
+            // ParentId carries the parent account's name (the form's MemberOf, filled by the account
+            // picker and by GetAccountItem); it is resolved to that account's id.
+            entity.parent_id = GetParentId("Account", string.Empty, item.ParentId);
             entity.employees = item.Employees;
             entity.ownership = item.Ownership;
             entity.rating = item.Rating;
