@@ -62,6 +62,27 @@ namespace FenleRex.Helpers
         }
     }
 
+    /// <summary>
+    /// AttendeeData.State flags of the call form.
+    /// </summary>
+    static class AttendeeState
+    {
+        public const int None = 0;
+        public const int Add = 1;
+        public const int Delete = 2;
+    }
+
+    /// <summary>
+    /// AttendeeData.State flags of the meeting form.
+    /// </summary>
+    static class AttendeeProc
+    {
+        public const int None = 0;
+        public const int Inserted = 1;
+        public const int Deleted = 2;
+        public const int NoChangeReadOnly = 4;
+    }
+
     class AttendeeData
     {
         public AttendeeData()
