@@ -261,7 +261,7 @@ namespace FenleRex.ViewModels
             DurationHours = string.Empty;
             DurationMinute = string.Empty;
             Reminder = false;
-            ReminderTime = string.Empty;
+            ReminderTime = "60";
             Direction = string.Empty;
             Status = string.Empty;
             ParentType = string.Empty;

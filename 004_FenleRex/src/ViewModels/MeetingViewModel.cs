@@ -877,7 +877,7 @@ namespace FenleRex.ViewModels
             DurationHours = string.Empty;
             DurationMinute = string.Empty;
             Reminder = false;
-            ReminderTime = string.Empty;
+            ReminderTime = "60";
             Location = string.Empty;
             Status = string.Empty;
             ParentType = string.Empty;
