@@ -1,0 +1,183 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using FenleRex.Context;
+using FenleRex.Controls.Timetable.Models;
+using FenleRex.Helpers;
+using FenleRex.ViewModels;
+using FenleRex.Web.Models;
+using Xunit;
+
+namespace FenleRex.Tests
+{
+    /// <summary>
+    /// Calls, meetings, tasks and notes: the criteria each list builds become its query's filter
+    /// (SQL text through TestDb, no server), and the quarter-hour arithmetic of the invitee
+    /// schedule.
+    /// </summary>
+    public class ActivitiesTests
+    {
+        private static string Criteria(object viewModel)
+        {
+            var method = viewModel.GetType().GetMethod("GetSearchCriteria", BindingFlags.Instance | BindingFlags.NonPublic);
+            return (string)method.Invoke(viewModel, null);
+        }
+
+        private static bool Filters(string sql, string column)
+        {
+            return Regex.IsMatch(sql, @"\[" + column + @"\] (=|LIKE) @p__linq__\d+");
+        }
+
+        // Job 23: the advanced search of the calls list filters subject, assignee and status.
+        [Fact]
+        public void CallsAdvancedSearchBecomesTheCallQueryFilter()
+        {
+            var vm = new CallsViewModel { SelectedIndex = 1, Subject2 = "Budget", AssignedTo = "u1", Status = "Held" };
+            var sql = TestDb.NewContext().GetCallInfo(Criteria(vm)).ToString();
+            Assert.True(Filters(sql, "name"));
+            Assert.True(Filters(sql, "assigned_user_id"));
+            Assert.True(Filters(sql, "status"));
+        }
+
+        // Job 23: the "---None---" status and empty fields of the quick search add no filter.
+        [Fact]
+        public void CallsQuickSearchWithoutValuesFiltersOnlyDeletedRows()
+        {
+            var vm = new CallsViewModel { SelectedIndex = 0, Status = "---None---" };
+            var sql = TestDb.NewContext().GetCallInfo(Criteria(vm)).ToString();
+            Assert.False(Filters(sql, "status"));
+            Assert.False(Filters(sql, "assigned_user_id"));
+            Assert.Contains("[deleted]", sql);
+        }
+
+        // Job 24: a person's busy time at a call becomes quarter-hour slots of the local day;
+        // minutes are floored to the quarter.
+        [Fact]
+        public void AttendeeBusyTimeBecomesQuarterHourSlots()
+        {
+            var utc = new DateTime(2026, 3, 2, 9, 40, 0, DateTimeKind.Utc);
+            var local = DateTimeHelper.ConvertToLocalDateTime(utc).Value;
+            var slot = new ScheduleTimeSlot(new AttendeeInfo { StartTime = utc, DurationHours = 1, DurationMinutes = 20 });
+
+            Assert.Equal(local, slot.StartDate);
+            Assert.Equal(local.Hour * 4 + local.Minute / 15, slot.StartTime);
+            Assert.Equal(slot.StartTime + 5, slot.EndTime);
+            Assert.True(slot.Equals(new ScheduleTimeSlot(new AttendeeInfo { StartTime = utc, DurationHours = 1, DurationMinutes = 20 })));
+        }
+
+        // Job 24: a row without a start time gives no slot at all.
+        [Fact]
+        public void AttendeeRowWithoutStartTimeGivesAnEmptySlot()
+        {
+            var slot = new ScheduleTimeSlot(new AttendeeInfo { DurationHours = 2 });
+            Assert.Null(slot.StartDate);
+            Assert.Equal(0, slot.EndTime);
+        }
+
+        // Job 24: the form's start time and duration in quarter-hours and back (12 am is
+        // midnight, 12 pm is noon).
+        [Fact]
+        public void StartTimeAndDurationRoundTripThroughQuarterHours()
+        {
+            Assert.Equal(1, DateTimeHelper.ConvertToStartTime("12", "15", "am"));
+            Assert.Equal(48, DateTimeHelper.ConvertToStartTime("12", "00", "pm"));
+            var start = DateTimeHelper.ConvertToStartTime("09", "30", "pm");
+            var info = DateTimeHelper.ConvertToTimeRangeInfo(start, start + DateTimeHelper.ConvertToDuration("1", "45"));
+            Assert.Equal("09", info.StartHour);
+            Assert.Equal("30", info.StartMinute);
+            Assert.Equal("pm", info.AMPMDesignator);
+            Assert.Equal("1", info.DurationHours);
+            Assert.Equal("45", info.DurationMinutes);
+        }
+
+        // Job 24: the timetable row leaves out columns before or after the day it shows.
+        [Fact]
+        public void TimetableRowIgnoresColumnsOutsideTheDay()
+        {
+            var row = new ScheduleInfo();
+            row.ResetColumns("9");
+            row.SetColumnValue(-3, "7");
+            row.SetColumnValue(ScheduleInfo.ColumnCount, "7");
+            row.SetColumnValue(5, "1");
+            Assert.Equal(1, row.Columns.Count(c => c != "9"));
+            Assert.Equal("1", row.Columns[5]);
+        }
+
+        // Jobs 24 and 26: a call's attendees are read for that call only, with their busy times.
+        [Fact]
+        public void CallAttendeesAreReadForTheCallOnly()
+        {
+            var sql = TestDb.NewContext().GetCallAttendeeInfo("c1").ToString();
+            Assert.Contains("calls_users", sql);
+            Assert.Contains("meetings_users", sql);
+            Assert.True(Filters(sql, "id"));
+        }
+
+        // Job 25: the meetings list uses the same criteria on meetings.
+        [Fact]
+        public void MeetingsOnlyMyItemsFiltersOnTheCurrentUser()
+        {
+            AppHelper.CurrentUser.UserId = "me";
+            var vm = new MeetingsViewModel { SelectedIndex = 0, OnlyMyItems1 = true, Contact1 = "Ann" };
+            var sql = TestDb.NewContext().GetMeetingInfo(Criteria(vm)).ToString();
+            Assert.Contains("[meetings]", sql);
+            Assert.True(Filters(sql, "assigned_user_id"));
+            Assert.Contains("meetings_contacts", sql);
+        }
+
+        // Job 27: the tasks list filters by status and contact.
+        [Fact]
+        public void TasksAdvancedSearchBecomesTheTaskQueryFilter()
+        {
+            var vm = new TasksViewModel { SelectedIndex = 1, Contact2 = "Smith", Status = "Held" };
+            var sql = TestDb.NewContext().GetTaskInfo(Criteria(vm)).ToString();
+            Assert.Contains("[tasks]", sql);
+            Assert.True(Filters(sql, "status"));
+            Assert.True(Filters(sql, "last_name"));
+        }
+
+        // Job 29: the advanced notes search filters by attachment file name.
+        [Fact]
+        public void NotesAdvancedSearchFiltersByAttachment()
+        {
+            var vm = new NotesViewModel { SelectedIndex = 1, Subject2 = "", Attachment = "report" };
+            var sql = TestDb.NewContext().GetNoteInfo(Criteria(vm)).ToString();
+            Assert.True(Filters(sql, "filename"));
+            Assert.False(Filters(sql, "name"));
+        }
+
+        // Job 33: the call picker sends the same criteria as the list.
+        [Fact]
+        public void CallPickerCriteriaBecomeTheQueryFilter()
+        {
+            var vm = new SelectCallViewModel { Subject = "Intro", Status = "Planned" };
+            var sql = TestDb.NewContext().GetSelectCallInfo(Criteria(vm)).ToString();
+            Assert.True(Filters(sql, "name"));
+            Assert.True(Filters(sql, "status"));
+        }
+
+        // Unreadable criteria mean no filter, not an error.
+        [Fact]
+        public void UnreadableCriteriaGiveAnUnfilteredList()
+        {
+            var sql = TestDb.NewContext().GetTaskInfo("<Criteria>").ToString();
+            Assert.False(Filters(sql, "name"));
+            Assert.False(Filters(sql, "status"));
+        }
+
+        // The invitee search by e-mail filters on the e-mail address; without criteria it lists
+        // users, contacts and leads.
+        [Fact]
+        public void InviteeSearchByEmailFiltersTheAddress()
+        {
+            var context = TestDb.NewContext();
+            var sql = context.GetInviteeInfo("<Criteria><Data FirstName=\"\" LastName=\"\" Email=\"ann@\" /></Criteria>").ToString();
+            Assert.Contains("LIKE", sql);
+            Assert.Contains("[email_address]", sql);
+            var all = context.GetInviteeInfo("<Criteria><Data FirstName=\"\" LastName=\"\" Email=\"\" /></Criteria>").ToString();
+            Assert.DoesNotContain("LIKE", all);
+            Assert.Contains("[leads]", all);
+        }
+    }
+}
