@@ -49,16 +49,16 @@ namespace FenleRex.ViewModels
             // Priority, Status and CaseType are checked by IsComboInvalid rather than by
             // attributes, because their values come from combo lists.
             base.AddValidationFor(() => Priority)
-                .When(x => x.Priority.IsComboInvalid())
+                .When(x => Globals.IsComboInvalid(x.Priority))
                 .Show(AppStrings.InvalidValue);
 
             base.AddValidationFor(() => Status)
-                .When(x => x.Status.IsComboInvalid())
+                .When(x => Globals.IsComboInvalid(x.Status))
                 .Show(AppStrings.InvalidValue);
 
 
             base.AddValidationFor(() => CaseType)
-                .When(x => x.CaseType.IsComboInvalid())
+                .When(x => Globals.IsComboInvalid(x.CaseType))
                 .Show(AppStrings.InvalidValue);
 
         }

@@ -612,11 +612,10 @@ namespace FenleRex.ViewModels
                 return;
             }
 
-            // These values are only set here. Until a navigation without reload "0" happens,
-            // isAdmin is false and userId is null, so Add is disabled and Edit works only for
-            // admins.
+            // These values are only set here, so Add is re-checked once isAdmin is known.
             userId = AppHelper.CurrentUser.UserId;
             isAdmin = AppHelper.CurrentUser.IsAdmin;
+            ((DelegateCommand)AddCommand).RaiseCanExecuteChanged();
 
             LoadData();
         }

@@ -119,6 +119,7 @@ namespace FenleRex.ViewModels
             // Each navigation builds a new context and reloads, so edits left unsaved earlier are
             // discarded.
             this.LoadData();
+            this.IsDirty = false;
         }
     }
 }
