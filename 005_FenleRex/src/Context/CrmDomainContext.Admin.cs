@@ -72,8 +72,6 @@ namespace FenleRex.Context
         public IQueryable<UserInfo> GetUserInfo(string searchCriteria)
         {
             return from u in FilterUsers(searchCriteria, false)
-                   join r in ObjectContext.users on u.reports_to_id equals r.id into jr
-                   from r in jr.DefaultIfEmpty()
                    orderby u.user_name
                    select new UserInfo
                    {
@@ -81,14 +79,13 @@ namespace FenleRex.Context
                        FullName = ((u.first_name ?? "") + " " + (u.last_name ?? "")).Trim(),
                        UserName = u.user_name,
                        Department = u.department,
-                       ReportsTo = r.user_name,
                        EmailAddress = (from rel in ObjectContext.email_addr_bean_rel
                                        where rel.bean_id == u.id && rel.bean_module == "Users" && rel.deleted == false && rel.primary_address == true
                                        join e in ObjectContext.email_addresses on rel.email_address_id equals e.id
                                        select e.email_address).FirstOrDefault(),
                        PhoneWork = u.phone_work,
-                       UserStatus = u.status,
-                       IsAdmin = u.is_admin
+                       Status = u.status,
+                       IsAdmin = u.is_admin ?? false
                    };
         }
 

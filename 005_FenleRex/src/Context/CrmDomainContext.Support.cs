@@ -218,8 +218,6 @@ namespace FenleRex.Context
         public IQueryable<SelectBugInfo> GetSelectBugInfo(string searchCriteria)
         {
             return from b in FilterBugs(searchCriteria)
-                   join r in ObjectContext.releases on b.fixed_in_release equals r.id into jr
-                   from r in jr.DefaultIfEmpty()
                    join u in ObjectContext.users on b.assigned_user_id equals u.id into ju
                    from u in ju.DefaultIfEmpty()
                    orderby b.bug_number
@@ -231,7 +229,6 @@ namespace FenleRex.Context
                        Status = b.status,
                        BugType = b.type,
                        Priority = b.priority,
-                       FixedInRelease = r.name,
                        User = u.user_name
                    };
         }
