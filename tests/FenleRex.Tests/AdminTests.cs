@@ -1,0 +1,75 @@
+using FenleRex.Context;
+using FenleRex.Properties;
+using FenleRex.ViewModels;
+using Xunit;
+
+namespace FenleRex.Tests
+{
+    public class AdminTests
+    {
+        static readonly CrmDomainContext Db = TestDb.NewContext();
+
+        [Fact] // job 40: users list search; IsAdmin ticked keeps administrators only, Status is the user status
+        public void UserSearchCriteriaBecomeTheFilter()
+        {
+            string sql = Db.GetUserInfo("<Criteria><Data SelectedIndex=\"1\" FirstName=\"\" LastName=\"Lee\" Title=\"\" Department=\"\" UserName=\"\" Status=\"Active\" Address=\"\" City=\"\" State=\"\" PostalCode=\"\" Country=\"\" AnyPhone=\"\" AnyEmail=\"\" IsAdmin=\"true\" /></Criteria>").ToString();
+
+            Assert.Contains("[last_name] LIKE @p__linq__", sql);
+            Assert.Contains("[status] = @p__linq__", sql);
+            Assert.Contains("[is_admin] = 1", sql);
+        }
+
+        [Fact] // an unticked IsAdmin box does not narrow the list
+        public void UnTickedIsAdminDoesNotFilter()
+        {
+            Assert.DoesNotContain("[is_admin] = 1", Db.GetUserInfo("<Criteria><Data SelectedIndex=\"1\" IsAdmin=\"false\" /></Criteria>").ToString());
+        }
+
+        [Fact] // job 42: employees list search; Status is the employee status
+        public void EmployeeStatusFiltersEmployeeStatus()
+        {
+            string sql = Db.GetEmployeeInfo("<Criteria><Data SelectedIndex=\"0\" FirstName=\"\" LastName=\"\" Department=\"Sales\" Status=\"Active\" /></Criteria>").ToString();
+
+            Assert.Contains("[employee_status] = @p__linq__", sql);
+            Assert.Contains("[department] LIKE @p__linq__", sql);
+        }
+
+        [Fact] // job 44: the new password typed twice differently is refused before any database call
+        public void ChangePasswordRefusesUnequalNewPasswords()
+        {
+            var vm = new ChangePasswordViewModel { OldPassword = "old", NewPassword = "new1", ConfirmPassword = "new2" };
+
+            vm.OKCommand.Execute(null);
+
+            Assert.True(vm.HasErrors);
+            Assert.Equal(AppStrings.PasswordErrorMessage, vm["ConfirmPassword"]);
+            Assert.Equal(string.Empty, vm["OldPassword"]);
+        }
+
+        [Fact] // job 44: an empty old password is refused
+        public void ChangePasswordRequiresTheOldPassword()
+        {
+            var vm = new ChangePasswordViewModel { OldPassword = "", NewPassword = "new", ConfirmPassword = "new" };
+
+            vm.OKCommand.Execute(null);
+
+            Assert.Equal(AppStrings.RequiredMessage, vm["OldPassword"]);
+            Assert.Equal(string.Empty, vm["ConfirmPassword"]);
+        }
+
+        [Theory] // job 50: prune days must be a whole number from 1 to 180
+        [InlineData("0", true)]
+        [InlineData("1", false)]
+        [InlineData("180", false)]
+        [InlineData("181", true)]
+        [InlineData("ten", true)]
+        public void TrackerSettingsAcceptOneTo180Days(string days, bool refused)
+        {
+            var vm = new TrackerSettingsViewModel { NumberOfDays = days };
+
+            vm.ValidateAll();
+
+            Assert.Equal(refused, vm.HasErrors);
+        }
+    }
+}
