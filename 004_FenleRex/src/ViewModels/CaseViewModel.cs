@@ -49,16 +49,16 @@ namespace FenleRex.ViewModels
             // Priority, Status and CaseType are checked by IsComboInvalid rather than by
             // attributes, because their values come from combo lists.
             base.AddValidationFor(() => Priority)
-                .When(x => Globals.IsComboInvalid(x.Priority))
+                .When(x => x.Priority.IsComboInvalid())
                 .Show(AppStrings.InvalidValue);
 
             base.AddValidationFor(() => Status)
-                .When(x => Globals.IsComboInvalid(x.Status))
+                .When(x => x.Status.IsComboInvalid())
                 .Show(AppStrings.InvalidValue);
 
 
             base.AddValidationFor(() => CaseType)
-                .When(x => Globals.IsComboInvalid(x.CaseType))
+                .When(x => x.CaseType.IsComboInvalid())
                 .Show(AppStrings.InvalidValue);
 
         }
