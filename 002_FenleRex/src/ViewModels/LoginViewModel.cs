@@ -239,6 +239,7 @@ namespace FenleRex.ViewModels
             // navigate to the main Home page
             var uri = new Uri("MainHomeView", UriKind.Relative);
             regionManager.RequestNavigate("MainContent", uri);
+            this.StartTimer();
         }
         private void LoadHomeDashlets()
         {

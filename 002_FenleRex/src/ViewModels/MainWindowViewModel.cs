@@ -78,6 +78,7 @@ namespace FenleRex.ViewModels
         private void ClickLogout()
         {
             // Removes the user first, so the login view comes up with no session.
+            App.Reminder.StopTimer();
             AppHelper.RemoveUser();
             GoToLoginView();
         }
