@@ -1,0 +1,217 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CommonServiceLocator;
+using FenleRex.Helpers;
+using FenleRex.Properties;
+using FenleRex.ViewModels;
+using Microsoft.Practices.Prism.Regions;
+using Xunit;
+
+namespace FenleRex.Tests
+{
+    /// <summary>
+    /// Session jobs: start-up state, login, trial, registration, main window, home dashlets, change
+    /// log, error and message views, reminders.
+    /// </summary>
+    [Collection("Session")]
+    public class StartupTests
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        static object Call(object target, string method, params object[] args)
+        {
+            var type = target as Type ?? target.GetType();
+            return type.GetMethod(method, Any).Invoke(target is Type ? null : target, args);
+        }
+
+        /// <summary>Region manager, region and navigation service in one; records each navigation.</summary>
+        class FakeRegions : IRegionManager, IRegionCollection, IRegion, IRegionNavigationService
+        {
+            public readonly List<string> Navigated = new List<string>();
+            IRegionCollection IRegionManager.Regions => this;
+            public IRegion this[string regionName] => this;
+            public bool ContainsRegionWithName(string regionName) => true;
+            public void Add(IRegion region) { }
+            public bool Remove(string regionName) => false;
+            public IEnumerator<IRegion> GetEnumerator() { yield return this; }
+            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+            public string Name => "MainContent";
+            public IRegionManager RegionManager { get { return this; } set { } }
+            public IEnumerable<object> Views => new object[0];
+            public IEnumerable<object> ActiveViews => new object[0];
+            public IRegionNavigationService NavigationService => this;
+            public void Add(object view, string viewName) { }
+            public object GetView(string viewName) => null;
+            public void Activate(object view) { }
+            public IRegion Region => this;
+            public void RequestNavigate(Uri target) { Navigated.Add(target.OriginalString); }
+
+            /// <summary>Hands a navigation to a view model as the region would.</summary>
+            public void NavigateTo(INavigationAware viewModel, string uri)
+            {
+                viewModel.OnNavigatedTo(new NavigationContext(this, new Uri(uri, UriKind.Relative)));
+            }
+        }
+
+        class Locator : ServiceLocatorImplBase
+        {
+            readonly FakeRegions regions;
+            public Locator(FakeRegions regions) { this.regions = regions; }
+            protected override object DoGetInstance(Type serviceType, string key) => serviceType == typeof(IRegionManager) ? regions : null;
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => new object[0];
+        }
+
+        static FakeRegions UseRegions()
+        {
+            var regions = new FakeRegions();
+            ServiceLocator.SetLocatorProvider(() => new Locator(regions));
+            return regions;
+        }
+
+        // Job 3 (trial): days left are 30 less the days since the stored install date, never below 0.
+        [Fact]
+        public void TrialCounterCountsDownFromInstallDateAndStopsAtZero()
+        {
+            TrackerHelper.Counter = 30;
+            Call(typeof(TrackerHelper), "InitializeCounter", null, XmlHelper.ToBase64String(DateTime.Now.Date.AddDays(-10).ToString()));
+            Assert.Equal(20, TrackerHelper.Counter);
+
+            TrackerHelper.Counter = 30;
+            Call(typeof(TrackerHelper), "InitializeCounter", null, XmlHelper.ToBase64String(DateTime.Now.Date.AddDays(-45).ToString()));
+            Assert.Equal(0, TrackerHelper.Counter);
+        }
+
+        // Job 1 (start-up): the "default" config row registers only this version.
+        [Fact]
+        public void RegistrationRowCountsOnlyForTheRunningVersion()
+        {
+            var v = AppHelper.GetVersion();
+            var current = XmlHelper.ToBase64String(string.Format("$${0}{1}{2}{3}$$", v.Major, v.Minor, v.Build, v.Revision));
+            var other = XmlHelper.ToBase64String(string.Format("$${0}{1}{2}{3}$$", v.Major + 1, v.Minor, v.Build, v.Revision));
+
+            Assert.True((bool)Call(typeof(TrackerHelper), "GetRegister", current));
+            Assert.False((bool)Call(typeof(TrackerHelper), "GetRegister", other));
+        }
+
+        // Job 4: empty fields and a wrong product key are refused; nothing is stored.
+        [Fact]
+        public void RegistrationRefusesEmptyFieldsAndAWrongKey()
+        {
+            UseRegions();
+            TrackerHelper.IsRegistered = false;
+            var vm = new RegistrationViewModel();
+
+            Call(vm, "ClickOK");
+            Assert.True(vm.HasErrors);
+            Assert.NotEmpty(vm["ProductKey"]);
+
+            vm.UserName = "admin";
+            vm.ProductKey = Convert.ToBase64String(new byte[48]);
+            Call(vm, "ClickOK");
+            Assert.False(vm.HasErrors);
+            Assert.False(TrackerHelper.IsRegistered);
+            Assert.Null(typeof(RegistrationViewModel).GetProperty("DataContext", Any).GetValue(vm));
+        }
+
+        // Job 2: empty fields are refused before any lookup; a rejected login marks both fields
+        // until one of them is edited.
+        [Fact]
+        public void LoginRefusesEmptyFieldsAndShowsBadCredentialsUntilEdited()
+        {
+            UseRegions();
+            var vm = new LoginViewModel();
+
+            Call(vm, "ClickOK");
+            Assert.True(vm.HasErrors);
+            Assert.False(vm.IsBusy);
+            Assert.NotEmpty(vm["UserName"]);
+            Assert.NotEmpty(vm["UserPassword"]);
+
+            vm.UserName = "admin";
+            vm.UserPassword = "secret";
+            typeof(LoginViewModel).GetField("isUserLoginInvalid", Any).SetValue(vm, true);
+            vm.ValidateAll();
+            Assert.Equal(AppStrings.ErrorBadUserNameOrPassword, vm["UserName"]);
+            Assert.Equal(AppStrings.ErrorBadUserNameOrPassword, vm["UserPassword"]);
+
+            vm.UserName = "admin2";
+            vm.ValidateAll();
+            Assert.False(vm.HasErrors);
+        }
+
+        // Job 6: the preference DashletView saves is the one login reads back.
+        [Theory]
+        [InlineData("MyCalls", "MyBugs", "MyCampaigns")]
+        [InlineData("MyCalendar")]
+        public void DashletPreferenceIsReadBackAtLoginAsSaved(params string[] shown)
+        {
+            UseRegions();
+            var dashlets = Globals.HomeDashlets;
+            foreach (var key in dashlets.Keys.ToList())
+                dashlets[key] = shown.Contains(key);
+
+            var contents = (string)Call(new DashletViewModel(), "GetContent");
+            foreach (var key in dashlets.Keys.ToList())
+                dashlets[key] = false;
+            Call(new LoginViewModel(), "GetHomeDashlets", contents);
+
+            Assert.Equal(shown.OrderBy(k => k), dashlets.Where(d => d.Value).Select(d => d.Key).OrderBy(k => k));
+        }
+
+        // Job 5: menu links navigate the main content region by view name; My Account opens the
+        // user's own employee form for editing.
+        [Fact]
+        public void MainWindowLinksNavigateMainContent()
+        {
+            var regions = UseRegions();
+            AppHelper.SaveUser(new Web.Models.WebUserInfo { UserId = "u1" });
+            var vm = new MainWindowViewModel();
+
+            vm.LinkCommand.Execute("AccountsView");
+            vm.LinkCommand.Execute(null);
+            vm.MyAccountCommand.Execute(null);
+            vm.AboutCommand.Execute(null);
+
+            Assert.Equal(new[] { "AccountsView", "EmployeeView?id=u1&mode=Edit", "AboutView" }, regions.Navigated);
+        }
+
+        // Job 9: an error sent by Globals reaches ErrorView's model; MessageView answers its caller.
+        [Fact]
+        public void ErrorReachesErrorViewAndMessageViewAnswersItsCaller()
+        {
+            var regions = UseRegions();
+            Globals.SendErrorMessage(new InvalidOperationException("save failed"));
+            var error = new ErrorViewModel();
+            regions.NavigateTo(error, regions.Navigated.Single());
+            Assert.Equal("save failed", error.Message);
+
+            regions.Navigated.Clear();
+            var message = new MessageViewModel();
+            regions.NavigateTo(message, "MessageView?caller=ContactView&id=a1&data=Copy%20address%3F");
+            Assert.Equal("Copy address?", message.Message);
+            message.OKCommand.Execute(null);
+            message.CancelCommand.Execute(null);
+            Assert.Equal(new[] { "ContactView?messageInfoType=" + AppStrings.Message + "&msg=OK&id=a1", "ContactView?reload=0" }, regions.Navigated);
+        }
+
+        // Job 11: Dismiss All asks first; MessageView's OK goes back to the reminder with DismissAll.
+        [Fact]
+        public void DismissAllAsksMessageViewWhoseOkReturnsDismissAll()
+        {
+            var regions = UseRegions();
+            var reminder = new ReminderViewModel();
+            regions.NavigateTo(reminder, "ReminderView?messageInfoType=none");
+            reminder.DismissAllCommand.Execute(null);
+
+            var message = new MessageViewModel();
+            regions.NavigateTo(message, regions.Navigated.Single());
+            regions.Navigated.Clear();
+            message.OKCommand.Execute(null);
+
+            Assert.Equal("ReminderView?messageInfoType=" + AppStrings.Message + "&msg=OK&id=DismissAll", regions.Navigated.Single());
+        }
+    }
+}
