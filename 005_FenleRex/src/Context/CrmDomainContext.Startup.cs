@@ -61,15 +61,15 @@ namespace FenleRex.Context
         #region Change log
 
         // One query per audit table, each called by name (Get{0}AuditInfo) from the change log,
-        // newest change first. CreatedBy is the user name of the author.
+        // newest change first. ChangedBy is the user name of the author.
 
         public IQueryable<AuditInfo> GetAccountAuditInfo(string parentId)
         {
             return from a in ObjectContext.accounts_audits
                    where a.parent_id == parentId
                    orderby a.date_created descending
-                   select new AuditInfo { Id = a.id, ParentId = a.parent_id, DateCreated = a.date_created, FieldName = a.field_name, DataType = a.data_type, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
-                       CreatedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
+                   select new AuditInfo { Id = a.id, DateCreated = a.date_created, FieldName = a.field_name, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
+                       ChangedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
         }
 
         public IQueryable<AuditInfo> GetBugAuditInfo(string parentId)
@@ -77,8 +77,8 @@ namespace FenleRex.Context
             return from a in ObjectContext.bugs_audits
                    where a.parent_id == parentId
                    orderby a.date_created descending
-                   select new AuditInfo { Id = a.id, ParentId = a.parent_id, DateCreated = a.date_created, FieldName = a.field_name, DataType = a.data_type, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
-                       CreatedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
+                   select new AuditInfo { Id = a.id, DateCreated = a.date_created, FieldName = a.field_name, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
+                       ChangedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
         }
 
         public IQueryable<AuditInfo> GetCampaignAuditInfo(string parentId)
@@ -86,8 +86,8 @@ namespace FenleRex.Context
             return from a in ObjectContext.campaigns_audits
                    where a.parent_id == parentId
                    orderby a.date_created descending
-                   select new AuditInfo { Id = a.id, ParentId = a.parent_id, DateCreated = a.date_created, FieldName = a.field_name, DataType = a.data_type, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
-                       CreatedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
+                   select new AuditInfo { Id = a.id, DateCreated = a.date_created, FieldName = a.field_name, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
+                       ChangedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
         }
 
         public IQueryable<AuditInfo> GetCaseAuditInfo(string parentId)
@@ -95,8 +95,8 @@ namespace FenleRex.Context
             return from a in ObjectContext.cases_audits
                    where a.parent_id == parentId
                    orderby a.date_created descending
-                   select new AuditInfo { Id = a.id, ParentId = a.parent_id, DateCreated = a.date_created, FieldName = a.field_name, DataType = a.data_type, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
-                       CreatedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
+                   select new AuditInfo { Id = a.id, DateCreated = a.date_created, FieldName = a.field_name, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
+                       ChangedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
         }
 
         public IQueryable<AuditInfo> GetContactAuditInfo(string parentId)
@@ -104,8 +104,8 @@ namespace FenleRex.Context
             return from a in ObjectContext.contacts_audits
                    where a.parent_id == parentId
                    orderby a.date_created descending
-                   select new AuditInfo { Id = a.id, ParentId = a.parent_id, DateCreated = a.date_created, FieldName = a.field_name, DataType = a.data_type, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
-                       CreatedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
+                   select new AuditInfo { Id = a.id, DateCreated = a.date_created, FieldName = a.field_name, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
+                       ChangedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
         }
 
         public IQueryable<AuditInfo> GetLeadAuditInfo(string parentId)
@@ -113,8 +113,8 @@ namespace FenleRex.Context
             return from a in ObjectContext.leads_audits
                    where a.parent_id == parentId
                    orderby a.date_created descending
-                   select new AuditInfo { Id = a.id, ParentId = a.parent_id, DateCreated = a.date_created, FieldName = a.field_name, DataType = a.data_type, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
-                       CreatedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
+                   select new AuditInfo { Id = a.id, DateCreated = a.date_created, FieldName = a.field_name, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
+                       ChangedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
         }
 
         public IQueryable<AuditInfo> GetOpportunityAuditInfo(string parentId)
@@ -122,8 +122,8 @@ namespace FenleRex.Context
             return from a in ObjectContext.opportunities_audits
                    where a.parent_id == parentId
                    orderby a.date_created descending
-                   select new AuditInfo { Id = a.id, ParentId = a.parent_id, DateCreated = a.date_created, FieldName = a.field_name, DataType = a.data_type, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
-                       CreatedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
+                   select new AuditInfo { Id = a.id, DateCreated = a.date_created, FieldName = a.field_name, BeforeValue = a.before_value_string, AfterValue = a.after_value_string,
+                       ChangedBy = ObjectContext.users.Where(u => u.id == a.created_by).Select(u => u.user_name).FirstOrDefault() };
         }
 
         #endregion
