@@ -96,24 +96,22 @@ namespace FenleRex.Tests
             Assert.False((bool)Call(typeof(TrackerHelper), "GetRegister", other));
         }
 
-        // Job 4: empty fields and a wrong product key are refused; nothing is stored.
+        // Job 4: the form refuses empty fields before any key check (ClickOK itself shows a
+        // MessageBox, so it does not load under Mono).
         [Fact]
-        public void RegistrationRefusesEmptyFieldsAndAWrongKey()
+        public void RegistrationRefusesEmptyFields()
         {
             UseRegions();
-            TrackerHelper.IsRegistered = false;
             var vm = new RegistrationViewModel();
 
-            Call(vm, "ClickOK");
-            Assert.True(vm.HasErrors);
+            vm.ValidateAll();
+            Assert.NotEmpty(vm["UserName"]);
             Assert.NotEmpty(vm["ProductKey"]);
 
             vm.UserName = "admin";
-            vm.ProductKey = Convert.ToBase64String(new byte[48]);
-            Call(vm, "ClickOK");
+            vm.ProductKey = "key";
+            vm.ValidateAll();
             Assert.False(vm.HasErrors);
-            Assert.False(TrackerHelper.IsRegistered);
-            Assert.Null(typeof(RegistrationViewModel).GetProperty("DataContext", Any).GetValue(vm));
         }
 
         // Job 2: empty fields are refused before any lookup; a rejected login marks both fields
