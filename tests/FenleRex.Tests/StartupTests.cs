@@ -211,5 +211,45 @@ namespace FenleRex.Tests
 
             Assert.Equal("ReminderView?messageInfoType=" + AppStrings.Message + "&msg=OK&id=DismissAll", regions.Navigated.Single());
         }
+        // Job 2: sign-in matches name and password hash among users not deleted.
+        [Fact]
+        public void WebUserQueryMatchesNameAndHashOfUndeletedUsers()
+        {
+            var sql = TestDb.NewContext().GetWebUserInfo("admin", AppHelper.GetPasswordHash("secret")).ToString();
+            Assert.Contains("[users]", sql);
+            Assert.Contains("[user_name] = @p__linq__0", sql);
+            Assert.Contains("[user_hash] = @p__linq__1", sql);
+            Assert.Contains("[deleted]", sql);
+        }
+
+        // Job 8: each record type the change log names has its query over its own audit table,
+        // filtered by the record and newest first (so PagedCollectionView pages it in SQL).
+        [Theory]
+        [InlineData("Account", "accounts_audit")]
+        [InlineData("Bug", "bugs_audit")]
+        [InlineData("Campaign", "campaigns_audit")]
+        [InlineData("Case", "cases_audit")]
+        [InlineData("Contact", "contacts_audit")]
+        [InlineData("Lead", "leads_audit")]
+        [InlineData("Opportunity", "opportunities_audit")]
+        public void ChangeLogQueryReadsTheRecordsAuditTable(string data, string table)
+        {
+            var sql = Call(TestDb.NewContext(), string.Format("Get{0}AuditInfo", data), "42").ToString();
+            Assert.Contains("[" + table + "]", sql);
+            Assert.Contains("[parent_id] = @p__linq__0", sql);
+            Assert.Contains("DESC", sql);
+        }
+
+        // Job 11: the poll reads planned calls and meetings of the user whose reminder is on and
+        // not dismissed (-1).
+        [Fact]
+        public void ReminderQuerySkipsDismissedAndHeldItems()
+        {
+            var sql = TestDb.NewContext().GetReminderInfo("u1", DateTime.UtcNow).ToString();
+            Assert.Contains("[calls]", sql);
+            Assert.Contains("[meetings]", sql);
+            Assert.Contains("-1 <> [", sql.Replace("(", "").Replace(")", ""));
+            Assert.Contains("N'Planned'", sql);
+        }
     }
 }
