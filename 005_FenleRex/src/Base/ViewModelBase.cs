@@ -223,7 +223,7 @@ namespace FenleRex.Base
                                 });
                             // Invalid whenever the attribute's result is anything other than
                             // Success.
-                            return !System.Object.Equals(result, ValidationResult.Success);
+                            return !object.Equals(result, ValidationResult.Success);
                         }).Show(errorMessage);
                 }
             }
