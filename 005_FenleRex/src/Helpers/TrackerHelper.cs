@@ -42,7 +42,7 @@ namespace FenleRex.Helpers
         }
 
         public static void SetTracker(CrmDomainContext context, string moduleName, string itemId, string itemSummary, string action,
-                                        bool? visible)
+                                        bool? visible = null)
         {
             if (!TrackerEnabled || context == null)
                 return;
@@ -79,6 +79,8 @@ namespace FenleRex.Helpers
                 return;
 
             string init = null;            
+            // Tracking is on unless a 'Tracker' row switches it off, as UpdateTrackerSettings stores it.
+            TrackerEnabled = true;
             foreach (TrackerSettingsInfo item in items)
             {
                 switch (item.Name)
