@@ -14,31 +14,12 @@ namespace FenleRex.Context
     public partial class CrmDomainContext
     {
         /// <summary>
-        /// Reads the attributes of &lt;Criteria&gt;&lt;Data .../&gt;&lt;/Criteria&gt;. An absent
-        /// attribute, and an empty or malformed string, read as "" (no filter).
+        /// A criterion of the list's XML (ReadCriteria, in the sales part); an absent or empty one
+        /// reads as "" (no filter).
         /// </summary>
-        private static Dictionary<string, string> ReadCriteria(string searchCriteria)
-        {
-            var values = new Dictionary<string, string>();
-            if (!string.IsNullOrWhiteSpace(searchCriteria))
-            {
-                try
-                {
-                    var data = XDocument.Parse(searchCriteria).Element("Criteria").Element("Data");
-                    foreach (var attribute in data.Attributes())
-                        values[attribute.Name.LocalName] = (attribute.Value ?? string.Empty).Trim();
-                }
-                catch (Exception)
-                {
-                }
-            }
-            return values;
-        }
-
         private static string CriteriaValue(Dictionary<string, string> criteria, string name)
         {
-            string value;
-            return criteria.TryGetValue(name, out value) ? value : string.Empty;
+            return Criterion(criteria, name) ?? string.Empty;
         }
 
         #region Cases
