@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
+using FenleRex.Helpers;
 using FenleRex.ViewModels;
 using Xunit;
 
@@ -102,6 +103,18 @@ namespace FenleRex.Tests
             Assert.Contains("[name] LIKE", sql);
             Assert.Contains("[campaign_type] =", sql);
             Assert.DoesNotContain("[status] =", sql);
+        }
+
+        // The account, contact and lead forms check each e-mail address with this rule (their view
+        // models hold WPF types and cannot load under Mono): a malformed address is refused, none is
+        // allowed.
+        [Fact]
+        public void FormsRefuseAMalformedEmailAddress()
+        {
+            Assert.True(Globals.IsEmailInvalid("john.smith"));
+            Assert.True(Globals.IsEmailInvalid("john@acme"));
+            Assert.False(Globals.IsEmailInvalid("john.smith@acme.com"));
+            Assert.False(Globals.IsEmailInvalid(""));
         }
 
         [Fact]
