@@ -1,0 +1,169 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using Blacklight.Controls.Calendar;
+using Blacklight.Controls.Calendar.ViewModels;
+using CommonServiceLocator;
+using FenleRex.Helpers;
+using Microsoft.Practices.Prism;
+using Microsoft.Practices.Prism.Regions;
+using Xunit;
+
+namespace FenleRex.Tests
+{
+    /// <summary>
+    /// Calendar (month/week/day, add from the calendar) and the mini calendar on home: the
+    /// calendar's date and time-slot arithmetic, the navigation its service sends, and its query.
+    /// </summary>
+    [Collection("Session")]
+    public class CalendarTests
+    {
+        /// <summary>Region manager, region and navigation service in one; records each navigation.</summary>
+        class Regions : IRegionManager, IRegionCollection, IRegion, IRegionNavigationService
+        {
+            public readonly List<string> Navigated = new List<string>();
+            IRegionCollection IRegionManager.Regions => this;
+            public IRegion this[string regionName] => this;
+            public bool ContainsRegionWithName(string regionName) => regionName == "MainContent";
+            public void Add(IRegion region) { }
+            public bool Remove(string regionName) => false;
+            public IEnumerator<IRegion> GetEnumerator() { yield return this; }
+            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+            public string Name => "MainContent";
+            public IRegionManager RegionManager { get { return this; } set { } }
+            public IEnumerable<object> Views => new object[0];
+            public IEnumerable<object> ActiveViews => new object[0];
+            public IRegionNavigationService NavigationService => this;
+            public void Add(object view, string viewName) { }
+            public object GetView(string viewName) => null;
+            public void Activate(object view) { }
+            public IRegion Region => this;
+            public void RequestNavigate(Uri target) { Navigated.Add(Uri.UnescapeDataString(target.OriginalString)); }
+        }
+
+        class Locator : ServiceLocatorImplBase
+        {
+            readonly Regions regions;
+            public Locator(Regions regions) { this.regions = regions; }
+            protected override object DoGetInstance(Type serviceType, string key) => serviceType == typeof(IRegionManager) ? regions : null;
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => new object[0];
+        }
+
+        static void InCulture(string name, Action action)
+        {
+            var saved = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+            try { action(); }
+            finally { Thread.CurrentThread.CurrentCulture = saved; }
+        }
+
+        // Job 31 (calendar views): a day has 96 quarter-hour rows; a work week runs Monday to
+        // Friday, a full week from the culture's first day; a month shows six weeks from the week
+        // of its first day; the header steps by a day, a week or a month.
+        [Fact]
+        public void CalendarShowsTheDayWeekAndMonthOfItsDate()
+        {
+            Assert.Equal(96, new CalendarViewModel().TimeSlotsPerDay);
+
+            var sunday = new DateTime(2026, 12, 13, 15, 0, 0);
+            var workWeek = CalendarDates.GetVisibleDates(CalendarMode.WorkWeek, sunday, DayOfWeek.Sunday);
+            Assert.Equal(new[] { new DateTime(2026, 12, 7), new DateTime(2026, 12, 11) }, new[] { workWeek.First(), workWeek.Last() });
+            Assert.Equal(5, workWeek.Count);
+            Assert.Equal(new DateTime(2026, 12, 13), CalendarDates.GetFirstVisibleDate(CalendarMode.FullWeek, sunday, DayOfWeek.Sunday));
+            Assert.Equal(new DateTime(2026, 12, 7), CalendarDates.GetFirstVisibleDate(CalendarMode.FullWeek, sunday, DayOfWeek.Monday));
+            Assert.Equal(new[] { sunday.Date }, CalendarDates.GetVisibleDates(CalendarMode.Day, sunday, DayOfWeek.Monday));
+
+            // 1 December 2026 is a Tuesday.
+            var month = CalendarDates.GetVisibleDates(CalendarMode.Month, sunday, DayOfWeek.Monday);
+            Assert.Equal(42, month.Count);
+            Assert.Equal(new DateTime(2026, 11, 30), month.First());
+            Assert.Contains(new DateTime(2026, 12, 31), month);
+
+            Assert.Equal(new DateTime(2027, 2, 28), CalendarDates.Move(CalendarMode.Month, new DateTime(2027, 1, 31), 1));
+            Assert.Equal(sunday.AddDays(-7), CalendarDates.Move(CalendarMode.WorkWeek, sunday, -1));
+            Assert.Equal(sunday.AddDays(1), CalendarDates.Move(CalendarMode.Day, sunday, 1));
+        }
+
+        // Job 31: the day's appointments are placed from their start slot over the slots up to
+        // their end; one that ends on a later day runs to midnight; each covers at least one slot,
+        // and an hour label is as tall as the rows of that hour.
+        [Fact]
+        public void AppointmentCoversTheSlotsFromItsStartToItsEnd()
+        {
+            var day = new DateTime(2026, 12, 14);
+            var app = new AppointmentViewModel { StartDate = day.AddMinutes(580), StartTime = TimeSpan.FromMinutes(580), EndDate = day.AddMinutes(605), EndTime = TimeSpan.FromMinutes(605) };
+            Assert.Equal(38, app.GetStartSlot(15));
+            Assert.Equal(3, app.GetSlotCount(15));
+
+            app.EndDate = day.AddDays(1).AddHours(1);
+            app.EndTime = TimeSpan.FromHours(1);
+            Assert.Equal(58, app.GetSlotCount(15));
+
+            app.EndDate = app.StartDate;
+            app.EndTime = app.StartTime;
+            Assert.Equal(1, app.GetSlotCount(15));
+
+            var calendar = new CalendarViewModel { DayItemHeight = 30 };
+            var timeSlots = new TimeSlotViewModel(calendar, "Day");
+            Assert.Equal(120, timeSlots.HourHeight);
+            Assert.Equal(24, timeSlots.HourLabels.Count);
+        }
+
+        // Job 31 (add from the calendar): a new appointment opens AppointmentView at the slot's
+        // time in UTC; an existing call opens the call form in edit mode, returning to the
+        // calendar; an unknown kind opens nothing.
+        [Fact]
+        public void CalendarOpensNewAppointmentsAndExistingCalls()
+        {
+            var regions = new Regions();
+            ServiceLocator.SetLocatorProvider(() => new Locator(regions));
+            var service = new AppointmentService();
+            var day = new DateTime(2026, 12, 14);
+
+            service.ShowAppointmentWindow(new AppointmentViewModel { IsNewAppointment = true, StartDate = day, StartTime = TimeSpan.FromMinutes(570) });
+            service.ShowAppointmentWindow(new AppointmentViewModel { ID = "c1", AppointmentType = "Calls", StartDate = day });
+            service.ShowAppointmentWindow(new AppointmentViewModel { ID = "x1", AppointmentType = "Notes", StartDate = day });
+
+            Assert.Equal(new[]
+            {
+                "AppointmentView?startDate=" + day.AddMinutes(570).ToUniversalTime(),
+                "CallView?caller=CrmCalendarView&id=c1&mode=Edit"
+            }, regions.Navigated);
+        }
+
+        // Job 32 (mini calendar): the date the home calendar sends as "sd" is read back by the
+        // calendar page as the same day, whatever the culture's short date looks like.
+        [Fact]
+        public void MiniCalendarDateReachesTheCalendarAsTheSameDay()
+        {
+            var picked = new DateTime(2026, 3, 4);
+            foreach (var culture in new[] { "en-US", "de-DE", "en-GB" })
+            {
+                InCulture(culture, () =>
+                {
+                    var query = new UriQuery();
+                    query.Add("sd", picked.ToShortDateString());
+                    var context = new NavigationContext(null, new Uri("CrmCalendarView" + query, UriKind.Relative));
+                    Assert.Equal(picked, DateTimeHelper.ConvertToDateTime(context.Parameters["sd"]));
+                });
+            }
+        }
+
+        // Job 31: the calendar's query translates, and takes the user's calls and meetings
+        // (assigned or attended) and tasks that start in the range.
+        [Fact]
+        public void CalendarQueryTakesTheUsersCallsMeetingsAndTasksStartingInTheRange()
+        {
+            var sql = TestDb.NewContext().GetCalendarInfo("u1", new DateTime(2026, 12, 1), new DateTime(2027, 1, 1)).ToString();
+
+            foreach (var table in new[] { "[calls]", "[meetings]", "[tasks]", "[calls_users]", "[meetings_users]" })
+                Assert.Contains(table, sql);
+            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(sql, @"\[date_start\] >= @p__linq__\d+").Count);
+            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(sql, @"\[date_start\] < @p__linq__\d+").Count);
+            Assert.Contains("[assigned_user_id] = @p__linq__", sql);
+        }
+    }
+}
