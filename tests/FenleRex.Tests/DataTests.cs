@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Data.Entity;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure;
@@ -78,6 +81,32 @@ namespace FenleRex.Tests
             Assert.Contains("[Extent1].[first_name] LIKE", sql);
             Assert.Contains("[Extent1].[is_group] =", sql);
             Assert.DoesNotContain("[last_name] LIKE", sql);
+        }
+
+        [Fact]
+        public void SchemaScriptCreatesEveryMappedTableAndColumn()
+        {
+            var script = File.ReadAllText(Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "..", "005_FenleRex", "src", "Database", "FenleRex.sql"));
+            var tables = Regex.Matches(script, @"CREATE TABLE (\w+) \((.*?)\n\);", RegexOptions.Singleline).Cast<Match>().ToDictionary(
+                t => t.Groups[1].Value,
+                t => new HashSet<string>(Regex.Matches(t.Groups[2].Value, @"^\s+(\w+) ", RegexOptions.Multiline).Cast<Match>().Select(c => c.Groups[1].Value)));
+            var db = TestDb.Entities(TestDb.NewContext());
+            db.accounts.ToString();
+            var store = ((IObjectContextAdapter)db).ObjectContext.MetadataWorkspace.GetItems<EntityContainer>(DataSpace.SSpace).Single();
+
+            Assert.Equal(98, store.BaseEntitySets.Count);
+            foreach (var set in store.BaseEntitySets.OfType<EntitySet>())
+            {
+                Assert.True(tables.ContainsKey(set.Table), set.Table);
+                foreach (var column in set.ElementType.Properties)
+                    Assert.True(tables[set.Table].Contains(column.Name), set.Table + "." + column.Name);
+            }
+            Assert.Subset(tables["config"], new HashSet<string> { "category", "name", "value" });
+        }
+
+        private static string SourcePath([CallerFilePath] string path = "")
+        {
+            return path;
         }
     }
 }
