@@ -128,6 +128,9 @@ namespace FenleRex.Tests
             Assert.NotEmpty(vm["UserName"]);
             Assert.NotEmpty(vm["UserPassword"]);
 
+            vm.UserName = new string('a', 61);
+            Assert.Equal(string.Format(AppStrings.UserNameErrorMessage, AppStrings.UserName, 60), vm["UserName"]);
+
             vm.UserName = "admin";
             vm.UserPassword = "secret";
             typeof(LoginViewModel).GetField("isUserLoginInvalid", Any).SetValue(vm, true);
