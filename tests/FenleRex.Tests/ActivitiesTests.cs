@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Windows.Data;
+using System.Windows.Input;
 using FenleRex.Context;
 using FenleRex.Controls.Timetable.Models;
 using FenleRex.Helpers;
@@ -18,10 +20,17 @@ namespace FenleRex.Tests
     /// </summary>
     public class ActivitiesTests
     {
+        /// <summary>
+        /// Runs the view model's Search command and returns the criteria it put into the query
+        /// parameter. The paged view is dropped first, so nothing is loaded from a server.
+        /// </summary>
         private static string Criteria(object viewModel)
         {
-            var method = viewModel.GetType().GetMethod("GetSearchCriteria", BindingFlags.Instance | BindingFlags.NonPublic);
-            return (string)method.Invoke(viewModel, null);
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var type = viewModel.GetType();
+            type.GetField("data", flags).SetValue(viewModel, null);
+            ((ICommand)type.GetProperty("SearchCommand").GetValue(viewModel, null)).Execute(null);
+            return (string)((Parameter)type.GetField("param", flags).GetValue(viewModel)).Value;
         }
 
         private static bool Filters(string sql, string column)
@@ -49,6 +58,17 @@ namespace FenleRex.Tests
             Assert.False(Filters(sql, "status"));
             Assert.False(Filters(sql, "assigned_user_id"));
             Assert.Contains("[deleted]", sql);
+        }
+
+        // Job 23: a subject over 50 characters stops the search; the last filter stays.
+        [Fact]
+        public void CallsSearchWithTooLongSubjectKeepsTheLastFilter()
+        {
+            var vm = new CallsViewModel { SelectedIndex = 0, Subject1 = "Budget" };
+            var first = Criteria(vm);
+            vm.Subject1 = new string('x', 51);
+            Assert.Equal(first, Criteria(vm));
+            Assert.Contains("Budget", first);
         }
 
         // Job 24: a person's busy time at a call becomes quarter-hour slots of the local day;
@@ -111,7 +131,7 @@ namespace FenleRex.Tests
             var sql = TestDb.NewContext().GetCallAttendeeInfo("c1").ToString();
             Assert.Contains("calls_users", sql);
             Assert.Contains("meetings_users", sql);
-            Assert.True(Filters(sql, "id"));
+            Assert.Matches(@"= @p__linq__0\) AND \(\[\w+\]\.\[\w+\] = @p__linq__1\)", sql);
         }
 
         // Job 25: the meetings list uses the same criteria on meetings.
