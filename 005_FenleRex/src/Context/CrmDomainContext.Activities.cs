@@ -2,7 +2,6 @@ namespace FenleRex.Context
 {
     using System;
     using System.Linq;
-    using System.Xml.Linq;
     using FenleRex.Web.Models;
 
     /// <summary>
@@ -13,25 +12,6 @@ namespace FenleRex.Context
     public partial class CrmDomainContext
     {
         #region Criteria and shared parts
-
-        /// <summary>
-        /// Reads one attribute of the criteria; a missing attribute or unreadable XML means no
-        /// filter on that field.
-        /// </summary>
-        private static string ActivityCriteriaValue(string searchCriteria, string name)
-        {
-            if (string.IsNullOrWhiteSpace(searchCriteria))
-                return string.Empty;
-            try
-            {
-                var attribute = XDocument.Parse(searchCriteria).Element("Criteria").Element("Data").Attribute(name);
-                return attribute == null ? string.Empty : attribute.Value.Trim();
-            }
-            catch (Exception)
-            {
-                return string.Empty;
-            }
-        }
 
         internal class ActivityParent
         {
@@ -80,11 +60,12 @@ namespace FenleRex.Context
         private IQueryable<call> FilterCalls(string searchCriteria)
         {
             var o = ObjectContext;
-            string subject = ActivityCriteriaValue(searchCriteria, "Subject");
-            string contact = ActivityCriteriaValue(searchCriteria, "Contact");
-            string userId = ActivityCriteriaValue(searchCriteria, "UserID");
-            string assignedTo = ActivityCriteriaValue(searchCriteria, "AssignedTo");
-            string status = ActivityCriteriaValue(searchCriteria, "Status");
+            var criteria = ReadCriteria(searchCriteria);
+            string subject = CriteriaValue(criteria, "Subject");
+            string contact = CriteriaValue(criteria, "Contact");
+            string userId = CriteriaValue(criteria, "UserID");
+            string assignedTo = CriteriaValue(criteria, "AssignedTo");
+            string status = CriteriaValue(criteria, "Status");
 
             var calls = o.calls.Where(c => c.deleted == false);
             if (subject.Length > 0)
@@ -127,9 +108,8 @@ namespace FenleRex.Context
 
         public IQueryable<SelectCallInfo> GetSelectCallInfo(string searchCriteria)
         {
-            return from c in FilterCalls(searchCriteria)
-                   orderby c.date_start descending, c.id
-                   select new SelectCallInfo { Id = c.id, Subject = c.name };
+            return GetCallInfo(searchCriteria)
+                .Select(x => new SelectCallInfo { Id = x.Id, Status = x.Status, Subject = x.Subject, Contact = x.Contact, RelatedTo = x.RelatedTo, StartDate = x.StartDate, User = x.User });
         }
 
         /// <summary>
@@ -173,11 +153,12 @@ namespace FenleRex.Context
         private IQueryable<meeting> FilterMeetings(string searchCriteria)
         {
             var o = ObjectContext;
-            string subject = ActivityCriteriaValue(searchCriteria, "Subject");
-            string contact = ActivityCriteriaValue(searchCriteria, "Contact");
-            string userId = ActivityCriteriaValue(searchCriteria, "UserID");
-            string assignedTo = ActivityCriteriaValue(searchCriteria, "AssignedTo");
-            string status = ActivityCriteriaValue(searchCriteria, "Status");
+            var criteria = ReadCriteria(searchCriteria);
+            string subject = CriteriaValue(criteria, "Subject");
+            string contact = CriteriaValue(criteria, "Contact");
+            string userId = CriteriaValue(criteria, "UserID");
+            string assignedTo = CriteriaValue(criteria, "AssignedTo");
+            string status = CriteriaValue(criteria, "Status");
 
             var meetings = o.meetings.Where(m => m.deleted == false);
             if (subject.Length > 0)
@@ -219,9 +200,8 @@ namespace FenleRex.Context
 
         public IQueryable<SelectMeetingInfo> GetSelectMeetingInfo(string searchCriteria)
         {
-            return from m in FilterMeetings(searchCriteria)
-                   orderby m.date_start descending, m.id
-                   select new SelectMeetingInfo { Id = m.id, Subject = m.name };
+            return GetMeetingInfo(searchCriteria)
+                .Select(x => new SelectMeetingInfo { Id = x.Id, Status = x.Status, Subject = x.Subject, Contact = x.Contact, RelatedTo = x.RelatedTo, StartDate = x.StartDate, User = x.User });
         }
 
         public IQueryable<MeetingItem> GetMeetingItem(string id)
@@ -421,9 +401,10 @@ namespace FenleRex.Context
         public IQueryable<InviteeInfo> GetInviteeInfo(string searchCriteria)
         {
             var o = ObjectContext;
-            string firstName = ActivityCriteriaValue(searchCriteria, "FirstName");
-            string lastName = ActivityCriteriaValue(searchCriteria, "LastName");
-            string email = ActivityCriteriaValue(searchCriteria, "Email");
+            var criteria = ReadCriteria(searchCriteria);
+            string firstName = CriteriaValue(criteria, "FirstName");
+            string lastName = CriteriaValue(criteria, "LastName");
+            string email = CriteriaValue(criteria, "Email");
 
             var users = o.users.Where(x => x.deleted == false);
             var contacts = o.contacts.Where(x => x.deleted == false);
@@ -461,11 +442,12 @@ namespace FenleRex.Context
 
         private IQueryable<task> FilterTasks(string searchCriteria)
         {
-            string subject = ActivityCriteriaValue(searchCriteria, "Subject");
-            string contact = ActivityCriteriaValue(searchCriteria, "Contact");
-            string userId = ActivityCriteriaValue(searchCriteria, "UserID");
-            string assignedTo = ActivityCriteriaValue(searchCriteria, "AssignedTo");
-            string status = ActivityCriteriaValue(searchCriteria, "Status");
+            var criteria = ReadCriteria(searchCriteria);
+            string subject = CriteriaValue(criteria, "Subject");
+            string contact = CriteriaValue(criteria, "Contact");
+            string userId = CriteriaValue(criteria, "UserID");
+            string assignedTo = CriteriaValue(criteria, "AssignedTo");
+            string status = CriteriaValue(criteria, "Status");
 
             var tasks = ObjectContext.tasks.Where(t => t.deleted == false);
             if (subject.Length > 0)
@@ -504,9 +486,8 @@ namespace FenleRex.Context
 
         public IQueryable<SelectTaskInfo> GetSelectTaskInfo(string searchCriteria)
         {
-            return from t in FilterTasks(searchCriteria)
-                   orderby t.date_due descending, t.id
-                   select new SelectTaskInfo { Id = t.id, Subject = t.name };
+            return GetTaskInfo(searchCriteria)
+                .Select(x => new SelectTaskInfo { Id = x.Id, Status = x.Status, Subject = x.Subject, Contact = x.Contact, RelatedTo = x.RelatedTo, DueDate = x.DueDate, User = x.User });
         }
 
         public IQueryable<TaskItem> GetTaskItem(string id)
@@ -550,9 +531,10 @@ namespace FenleRex.Context
         public IQueryable<NoteInfo> GetNoteInfo(string searchCriteria)
         {
             var o = ObjectContext;
-            string subject = ActivityCriteriaValue(searchCriteria, "Subject");
-            string contact = ActivityCriteriaValue(searchCriteria, "Contact");
-            string attachment = ActivityCriteriaValue(searchCriteria, "Attachment");
+            var criteria = ReadCriteria(searchCriteria);
+            string subject = CriteriaValue(criteria, "Subject");
+            string contact = CriteriaValue(criteria, "Contact");
+            string attachment = CriteriaValue(criteria, "Attachment");
 
             var notes = o.notes.Where(n => n.deleted == false);
             if (subject.Length > 0)
