@@ -1438,6 +1438,15 @@ namespace FenleRex.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The old password is wrong..
+        /// </summary>
+        public static string OldPasswordErrorMessage {
+            get {
+                return ResourceManager.GetString("OldPasswordErrorMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to OnlyMyItems.
         /// </summary>
         public static string OnlyMyItems1 {
