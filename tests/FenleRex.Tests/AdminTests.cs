@@ -16,13 +16,13 @@ namespace FenleRex.Tests
 
             Assert.Contains("[last_name] LIKE @p__linq__", sql);
             Assert.Contains("[status] = @p__linq__", sql);
-            Assert.Contains("[is_admin] = 1", sql);
+            Assert.Contains("1 = [Extent1].[is_admin]", sql);
         }
 
         [Fact] // an unticked IsAdmin box does not narrow the list
         public void UnTickedIsAdminDoesNotFilter()
         {
-            Assert.DoesNotContain("[is_admin] = 1", Db.GetUserInfo("<Criteria><Data SelectedIndex=\"1\" IsAdmin=\"false\" /></Criteria>").ToString());
+            Assert.DoesNotContain("[is_admin])", Db.GetUserInfo("<Criteria><Data SelectedIndex=\"1\" IsAdmin=\"false\" /></Criteria>").ToString());
         }
 
         [Fact] // job 42: employees list search; Status is the employee status
