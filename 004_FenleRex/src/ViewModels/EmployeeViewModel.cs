@@ -837,8 +837,8 @@ namespace FenleRex.ViewModels
                     webItem = null;
                     break;
 
-                // "View" neither clears the form nor nulls webItem. The loaded record is what is
-                // shown, and GridVisibility flags set to false are used here for read-only layout.
+                // "View" clears the fields of an earlier record (GetEmail fills only the addresses
+                // the record has); GridVisibility flags set to false give the read-only layout.
                 case "View":
                     HistoryVisibility = Visibility.Visible;
                     GridVisibility1 = GridVisibility2 = GridVisibility3 = GridVisibility4 = GridVisibility5 = false;
@@ -846,6 +846,7 @@ namespace FenleRex.ViewModels
                     OKButtonVisibility = Visibility.Collapsed;
                     CancelButtonContent = Properties.AppStrings.CancelButtonContent;
                     StatusVisibility = isAdmin;
+                    Clear();
                     break;
 
                 // Every mode other than "Add" and "View" lands here, with the password button

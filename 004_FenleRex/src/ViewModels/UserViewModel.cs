@@ -824,8 +824,8 @@ namespace FenleRex.ViewModels
                     // password hash.
                     webItem = null;
                     break;
-                // View mode keeps the current validators and field values, hides OK and shows the
-                // history section.
+                // View mode keeps the current validators, clears the fields of an earlier record
+                // (GetEmail fills only the addresses the record has), hides OK and shows history.
                 case "View":
                     PswVisibility = Visibility.Collapsed;
                     ConfirmPswVisibility = Visibility.Collapsed;
@@ -834,6 +834,7 @@ namespace FenleRex.ViewModels
                     ChangePasswordButtonVisibility = Visibility.Collapsed;
                     OKButtonVisibility = Visibility.Collapsed;
                     CancelButtonContent = AppStrings.CancelButtonContent;
+                    Clear();
                     break;
                 default:
                     PswVisibility = Visibility.Collapsed;
