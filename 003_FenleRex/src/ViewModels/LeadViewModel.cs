@@ -1234,9 +1234,10 @@ namespace FenleRex.ViewModels
             }
 
             // webItem holds null for the placeholder choice while the form holds the first list
-            // entry. An untouched placeholder therefore still counts as different here and writes
-            // an audit row.
-            if (this.webItem.LeadSource != LeadSource)
+            // entry, so the form's values are compared as MapToEntity stores them.
+            string leadSource = LeadSource.Equals(this.LeadSources.FirstOrDefault<string>(), StringComparison.OrdinalIgnoreCase) ? null : LeadSource;
+            string status = Status.Equals(this.Statuses.FirstOrDefault<string>(), StringComparison.OrdinalIgnoreCase) ? null : Status;
+            if (this.webItem.LeadSource != leadSource)
             {
                 leads_audit a = new leads_audit();
                 a.id = Guid.NewGuid().ToString();
@@ -1244,13 +1245,13 @@ namespace FenleRex.ViewModels
                 a.field_name = "lead_source";
                 a.data_type = "enum";
                 a.before_value_string = this.webItem.LeadSource;
-                a.after_value_string = this.LeadSource;
+                a.after_value_string = leadSource;
                 a.date_created = dtUTC;
                 a.created_by = userId;
                 DataContext.InsertLeads_audit(a);
             }
 
-            if (this.webItem.Status != Status)
+            if (this.webItem.Status != status)
             {
                 leads_audit a = new leads_audit();
                 a.id = Guid.NewGuid().ToString();
@@ -1258,7 +1259,7 @@ namespace FenleRex.ViewModels
                 a.field_name = "status";
                 a.data_type = "enum";
                 a.before_value_string = this.webItem.Status;
-                a.after_value_string = this.Status;
+                a.after_value_string = status;
                 a.date_created = dtUTC;
                 a.created_by = userId;
                 DataContext.InsertLeads_audit(a);

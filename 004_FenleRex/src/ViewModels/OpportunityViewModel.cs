@@ -727,10 +727,10 @@ namespace FenleRex.ViewModels
                 DataContext.InsertOpportunities_audit(audit);
             }
 
-            // This compares the stored USD amount with the amount as entered in the form's
-            // currency. A record kept in another currency can therefore log an audit row even when
-            // the amount is unchanged.
-            if (webItem.AmountUSD != AppHelper.ConvertToDouble(Amount))
+            // The stored USD amount is compared with the form's amount turned into USD the way
+            // MapToEntity stores it.
+            double? amountUSD = AppHelper.ConvertToDouble(CurrencyId == "-99" ? Amount : AppHelper.ConvertCurrency(CurrencyId, "-99", Amount, currencies));
+            if (webItem.AmountUSD != amountUSD)
             {
                 opportunities_audit audit = new opportunities_audit();
                 audit.id = Guid.NewGuid().ToString();
@@ -738,7 +738,7 @@ namespace FenleRex.ViewModels
                 audit.field_name = "amount_usdollar";
                 audit.data_type = "currency";
                 audit.before_value_string = AppHelper.ConvertToString(webItem.AmountUSD);
-                audit.after_value_string = Amount;
+                audit.after_value_string = AppHelper.ConvertToString(amountUSD);
                 audit.date_created = dtUTC;
                 audit.created_by = userId;
                 DataContext.InsertOpportunities_audit(audit);
