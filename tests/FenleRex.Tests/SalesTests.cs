@@ -95,6 +95,16 @@ namespace FenleRex.Tests
         }
 
         [Fact]
+        public void OpportunitiesCloseDateSearchesThatDay()
+        {
+            var vm = new OpportunitiesViewModel { SelectedIndex = 1, CloseDate = new System.DateTime(2026, 12, 14).ToShortDateString() };
+            string sql = TestDb.NewContext().GetOpportunityInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+
+            Assert.Contains("[date_closed] >=", sql);
+            Assert.Contains("[date_closed] <", sql);
+        }
+
+        [Fact]
         public void CampaignsNoneChoiceIsNoFilter()
         {
             var vm = new CampaignsViewModel { SelectedIndex = 1, CampaignName2 = "Spring", Status = "---None---", CampaignType = "Email" };

@@ -567,10 +567,10 @@ namespace FenleRex.Context
             if ((v = Criterion(c, "Amount")) != null && double.TryParse(v, NumberStyles.Any, CultureInfo.CurrentCulture, out number))
                 q = q.Where(r => r.Opportunity.amount == number);
             DateTime date;
-            if ((v = Criterion(c, "CloseDate")) != null && DateTime.TryParse(v, CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
+            if ((v = Criterion(c, "CloseDate")) != null && DateTime.TryParse(v, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
             {
-                // The form stores the close date as the UTC time of local midnight, so the local
-                // day is searched as its UTC range.
+                // The list sends the day as yyyy-MM-dd; the form stores the close date as the UTC
+                // time of local midnight, so the local day is searched as its UTC range.
                 DateTime from = DateTimeHelper.ConvertToUtcDateTime(date.Date) ?? date.Date;
                 DateTime to = DateTimeHelper.ConvertToUtcDateTime(date.Date.AddDays(1)) ?? date.Date.AddDays(1);
                 q = q.Where(r => r.Opportunity.date_closed >= from && r.Opportunity.date_closed < to);
