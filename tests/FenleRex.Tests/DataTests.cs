@@ -86,7 +86,7 @@ namespace FenleRex.Tests
         [Fact]
         public void SchemaScriptCreatesEveryMappedTableAndColumn()
         {
-            var script = File.ReadAllText(Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "..", "005_FenleRex", "src", "Database", "FenleRex.sql"));
+            var script = File.ReadAllText(SchemaPath());
             var tables = Regex.Matches(script, @"CREATE TABLE (\w+) \((.*?)\n\);", RegexOptions.Singleline).Cast<Match>().ToDictionary(
                 t => t.Groups[1].Value,
                 t => new HashSet<string>(Regex.Matches(t.Groups[2].Value, @"^\s+(\w+) ", RegexOptions.Multiline).Cast<Match>().Select(c => c.Groups[1].Value)));
@@ -102,6 +102,21 @@ namespace FenleRex.Tests
                     Assert.True(tables[set.Table].Contains(column.Name), set.Table + "." + column.Name);
             }
             Assert.Subset(tables["config"], new HashSet<string> { "category", "name", "value" });
+        }
+
+        [Fact]
+        public void SchemaSeedsAnAdminWhoseHashIsThePasswordHashLoginSends()
+        {
+            var script = File.ReadAllText(SchemaPath());
+            var admin = Regex.Match(script, @"INSERT INTO users .*?VALUES \(.*?'admin', '(\w+)'", RegexOptions.Singleline);
+
+            Assert.True(admin.Success);
+            Assert.Equal(FenleRex.Helpers.AppHelper.GetPasswordHash("admin"), admin.Groups[1].Value);
+        }
+
+        private static string SchemaPath()
+        {
+            return Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "..", "005_FenleRex", "src", "Database", "FenleRex.sql");
         }
 
         private static string SourcePath([CallerFilePath] string path = "")
