@@ -157,6 +157,18 @@ namespace FenleRex.Tests
             Assert.True(Filters(sql, "last_name"));
         }
 
+        // Jobs 28 and 30: a form loads only its own live record.
+        [Fact]
+        public void TaskAndNoteFormsLoadOnlyTheirLiveRecord()
+        {
+            var context = TestDb.NewContext();
+            foreach (var sql in new[] { context.GetTaskItem("t1").ToString(), context.GetNoteItem("n1").ToString() })
+            {
+                Assert.True(Filters(sql, "id"));
+                Assert.Matches(@"WHERE \(\[Extent1\]\.\[id\] = @p__linq__0\) AND \(0 = \[Extent1\]\.\[deleted\]\)", sql);
+            }
+        }
+
         // Job 29: the advanced notes search filters by attachment file name.
         [Fact]
         public void NotesAdvancedSearchFiltersByAttachment()
