@@ -11,7 +11,7 @@ namespace FenleRex.Context
     /// </summary>
     public partial class CrmDomainContext
     {
-        #region Criteria and shared parts
+        #region Shared parts
 
         internal class ActivityParent
         {
