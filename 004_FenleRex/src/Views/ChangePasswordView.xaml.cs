@@ -3,11 +3,12 @@ using System.ComponentModel.Composition;
 
 namespace FenleRex.Views
 {
-    [Export("ChangePasswordView")]
+    [Export("ChangePasswordView"), PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class ChangePasswordView : AnimatedControl
     {
         /// <summary>
-        /// No creation policy is set, so MEF may share one instance.
+        /// NonShared: the user form opens it in an admin panel region and My Account in the main
+        /// region, so one instance cannot serve both.
         /// </summary>
         public ChangePasswordView()
         {
