@@ -251,7 +251,8 @@ namespace FenleRex.Tests
             var sql = TestDb.NewContext().GetReminderInfo("u1", DateTime.UtcNow).ToString();
             Assert.Contains("[calls]", sql);
             Assert.Contains("[meetings]", sql);
-            Assert.Contains("-1 <> [", sql.Replace("(", "").Replace(")", ""));
+            Assert.Contains("NOT ((-1 = [Extent1].[reminder_time])", sql);
+            Assert.Contains("NOT ((-1 = [Extent3].[reminder_time])", sql);
             Assert.Contains("N'Planned'", sql);
         }
     }
