@@ -1,6 +1,8 @@
+using System;
 using FenleRex.Context;
 using FenleRex.Properties;
 using FenleRex.ViewModels;
+using FenleRex.Web.Models;
 using Xunit;
 
 namespace FenleRex.Tests
@@ -44,6 +46,19 @@ namespace FenleRex.Tests
             Assert.True(vm.HasErrors);
             Assert.Equal(AppStrings.PasswordErrorMessage, vm["ConfirmPassword"]);
             Assert.Equal(string.Empty, vm["OldPassword"]);
+        }
+
+        [Fact] // job 44: the old password must match the stored hash; a wrong one changes nothing
+        public void ChangePasswordChecksTheStoredHash()
+        {
+            var db = TestDb.NewContext();
+            var stored = new user { id = "u1", deleted = false, user_hash = "old-hash" };
+            TestDb.Entities(db).users.Attach(stored);
+
+            Assert.False(db.ChangeUserPassword("u1", "wrong-hash", "new-hash", "admin", DateTime.UtcNow));
+            Assert.Equal("old-hash", stored.user_hash);
+            Assert.True(db.ChangeUserPassword("u1", "old-hash", "new-hash", "admin", DateTime.UtcNow));
+            Assert.Equal("new-hash", stored.user_hash);
         }
 
         [Fact] // job 44: an empty old password is refused

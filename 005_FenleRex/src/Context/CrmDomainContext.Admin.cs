@@ -267,7 +267,7 @@ namespace FenleRex.Context
         /// </summary>
         public bool ChangeUserPassword(string id, string oldHash, string newHash, string modifiedUserId, DateTime dateModified)
         {
-            var user = ObjectContext.users.Where(u => u.id == id && u.deleted == false).FirstOrDefault();
+            var user = ObjectContext.users.FirstLocalOrDefault(u => u.id == id && u.deleted == false);
             if (user == null || user.user_hash != oldHash)
                 return false;
 
