@@ -21,37 +21,6 @@ namespace FenleRex.Tests
     [Collection("Session")]
     public class CalendarTests
     {
-        /// <summary>Region manager, region and navigation service in one; records each navigation.</summary>
-        class Regions : IRegionManager, IRegionCollection, IRegion, IRegionNavigationService
-        {
-            public readonly List<string> Navigated = new List<string>();
-            IRegionCollection IRegionManager.Regions => this;
-            public IRegion this[string regionName] => this;
-            public bool ContainsRegionWithName(string regionName) => regionName == "MainContent";
-            public void Add(IRegion region) { }
-            public bool Remove(string regionName) => false;
-            public IEnumerator<IRegion> GetEnumerator() { yield return this; }
-            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-            public string Name => "MainContent";
-            public IRegionManager RegionManager { get { return this; } set { } }
-            public IEnumerable<object> Views => new object[0];
-            public IEnumerable<object> ActiveViews => new object[0];
-            public IRegionNavigationService NavigationService => this;
-            public void Add(object view, string viewName) { }
-            public object GetView(string viewName) => null;
-            public void Activate(object view) { }
-            public IRegion Region => this;
-            public void RequestNavigate(Uri target) { Navigated.Add(Uri.UnescapeDataString(target.OriginalString)); }
-        }
-
-        class Locator : ServiceLocatorImplBase
-        {
-            readonly Regions regions;
-            public Locator(Regions regions) { this.regions = regions; }
-            protected override object DoGetInstance(Type serviceType, string key) => serviceType == typeof(IRegionManager) ? regions : null;
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => new object[0];
-        }
-
         static void InCulture(string name, Action action)
         {
             var saved = Thread.CurrentThread.CurrentCulture;
@@ -118,8 +87,7 @@ namespace FenleRex.Tests
         [Fact]
         public void CalendarOpensNewAppointmentsAndExistingCalls()
         {
-            var regions = new Regions();
-            ServiceLocator.SetLocatorProvider(() => new Locator(regions));
+            var regions = FakeRegions.Use();
             var service = new AppointmentService();
             var day = new DateTime(2026, 12, 14);
 
@@ -131,7 +99,7 @@ namespace FenleRex.Tests
             {
                 "AppointmentView?startDate=" + day.AddMinutes(570).ToUniversalTime(),
                 "CallView?caller=CrmCalendarView&id=c1&mode=Edit"
-            }, regions.Navigated);
+            }, regions.Navigated.Select(Uri.UnescapeDataString));
         }
 
         // Job 32 (mini calendar): the date the home calendar sends as "sd" is read back by the

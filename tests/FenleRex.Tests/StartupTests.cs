@@ -27,49 +27,6 @@ namespace FenleRex.Tests
             return type.GetMethod(method, Any).Invoke(target is Type ? null : target, args);
         }
 
-        /// <summary>Region manager, region and navigation service in one; records each navigation.</summary>
-        class FakeRegions : IRegionManager, IRegionCollection, IRegion, IRegionNavigationService
-        {
-            public readonly List<string> Navigated = new List<string>();
-            IRegionCollection IRegionManager.Regions => this;
-            public IRegion this[string regionName] => this;
-            public bool ContainsRegionWithName(string regionName) => true;
-            public void Add(IRegion region) { }
-            public bool Remove(string regionName) => false;
-            public IEnumerator<IRegion> GetEnumerator() { yield return this; }
-            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-            public string Name => "MainContent";
-            public IRegionManager RegionManager { get { return this; } set { } }
-            public IEnumerable<object> Views => new object[0];
-            public IEnumerable<object> ActiveViews => new object[0];
-            public IRegionNavigationService NavigationService => this;
-            public void Add(object view, string viewName) { }
-            public object GetView(string viewName) => null;
-            public void Activate(object view) { }
-            public IRegion Region => this;
-            public void RequestNavigate(Uri target) { Navigated.Add(target.OriginalString); }
-
-            /// <summary>Hands a navigation to a view model as the region would.</summary>
-            public void NavigateTo(INavigationAware viewModel, string uri)
-            {
-                viewModel.OnNavigatedTo(new NavigationContext(this, new Uri(uri, UriKind.Relative)));
-            }
-        }
-
-        class Locator : ServiceLocatorImplBase
-        {
-            readonly FakeRegions regions;
-            public Locator(FakeRegions regions) { this.regions = regions; }
-            protected override object DoGetInstance(Type serviceType, string key) => serviceType == typeof(IRegionManager) ? regions : null;
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => new object[0];
-        }
-
-        static FakeRegions UseRegions()
-        {
-            var regions = new FakeRegions();
-            ServiceLocator.SetLocatorProvider(() => new Locator(regions));
-            return regions;
-        }
 
         // Job 3 (trial): days left are 30 less the days since the stored install date, never below 0.
         [Fact]
@@ -101,7 +58,7 @@ namespace FenleRex.Tests
         [Fact]
         public void RegistrationRefusesEmptyFields()
         {
-            UseRegions();
+            FakeRegions.Use();
             var vm = new RegistrationViewModel();
 
             vm.ValidateAll();
@@ -119,7 +76,7 @@ namespace FenleRex.Tests
         [Fact]
         public void LoginRefusesEmptyFieldsAndShowsBadCredentialsUntilEdited()
         {
-            UseRegions();
+            FakeRegions.Use();
             var vm = new LoginViewModel();
 
             Call(vm, "ClickOK");
@@ -149,7 +106,7 @@ namespace FenleRex.Tests
         [InlineData("MyCalendar")]
         public void DashletPreferenceIsReadBackAtLoginAsSaved(params string[] shown)
         {
-            UseRegions();
+            FakeRegions.Use();
             var dashlets = Globals.HomeDashlets;
             foreach (var key in dashlets.Keys.ToList())
                 dashlets[key] = shown.Contains(key);
@@ -167,7 +124,7 @@ namespace FenleRex.Tests
         [Fact]
         public void MainWindowLinksNavigateMainContent()
         {
-            var regions = UseRegions();
+            var regions = FakeRegions.Use();
             AppHelper.SaveUser(new Web.Models.WebUserInfo { UserId = "u1" });
             var vm = new MainWindowViewModel();
 
@@ -183,7 +140,7 @@ namespace FenleRex.Tests
         [Fact]
         public void ErrorReachesErrorViewAndMessageViewAnswersItsCaller()
         {
-            var regions = UseRegions();
+            var regions = FakeRegions.Use();
             Globals.SendErrorMessage(new InvalidOperationException("save failed"));
             var error = new ErrorViewModel();
             regions.NavigateTo(error, regions.Navigated.Single());
@@ -202,7 +159,7 @@ namespace FenleRex.Tests
         [Fact]
         public void DismissAllAsksMessageViewWhoseOkReturnsDismissAll()
         {
-            var regions = UseRegions();
+            var regions = FakeRegions.Use();
             var reminder = new ReminderViewModel();
             regions.NavigateTo(reminder, "ReminderView?messageInfoType=none");
             reminder.DismissAllCommand.Execute(null);
