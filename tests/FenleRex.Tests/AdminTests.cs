@@ -72,6 +72,30 @@ namespace FenleRex.Tests
             Assert.Equal(string.Empty, vm["ConfirmPassword"]);
         }
 
+        [Fact] // job 44: leaving goes back to the calling form with a message type, so that form keeps its fields
+        public void ChangePasswordReturnsToItsCaller()
+        {
+            var regions = FakeRegions.Use();
+            var vm = new ChangePasswordViewModel();
+            regions.NavigateTo(vm, "ChangePasswordView?caller=EmployeeView&id=u1");
+
+            vm.CancelCommand.Execute(null);
+
+            Assert.Equal("EmployeeView?messageInfoType=ChangePasswordView", regions.Navigated[0]);
+        }
+
+        [Fact] // job 49: system settings links to tracker settings in the same panel
+        public void SystemSettingsOpensTrackerSettings()
+        {
+            var regions = FakeRegions.Use();
+            var vm = new SystemSettingsViewModel();
+            regions.NavigateTo(vm, "SystemSettingsView");
+
+            vm.TrackerCommand.Execute(null);
+
+            Assert.Equal("TrackerSettingsView", regions.Navigated[0]);
+        }
+
         [Theory] // job 50: prune days must be a whole number from 1 to 180
         [InlineData("0", true)]
         [InlineData("1", false)]
