@@ -113,11 +113,13 @@ namespace FenleRex.Context
 
         /// <summary>
         /// The user row with the names of its manager, creator and modifier (ReportsTo is a user
-        /// name, as MapToUser / MapToEmployee resolve it).
+        /// name, as MapToUser / MapToEmployee resolve it). Not tracked, so a later UpdateUserItem /
+        /// UpdateEmployeeItem on this context reads the stored row afresh and keeps a password
+        /// changed meanwhile.
         /// </summary>
         private List<Tuple<user, string, string, string>> LoadUserRow(string id)
         {
-            var rows = (from u in ObjectContext.users
+            var rows = (from u in ObjectContext.users.AsNoTracking()
                         where u.id == id && u.deleted == false
                         join r in ObjectContext.users on u.reports_to_id equals r.id into jr
                         from r in jr.DefaultIfEmpty()
