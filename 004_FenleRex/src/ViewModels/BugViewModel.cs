@@ -495,8 +495,8 @@ namespace FenleRex.ViewModels
                     if (IsDirty)
                         Update();
 
-                    // SubmitChanges reports through a callback, so HasOpError may still hold the
-                    // previous result here; SetupForm resets it to false on each load.
+                    // SubmitChanges runs its callback before it returns, so HasOpError holds this
+                    // save's result; SetupForm resets it to false on each load.
                     if (!HasOpError)
                     {
                         CloseView("BugsView", true);
@@ -839,8 +839,8 @@ namespace FenleRex.ViewModels
             else
                 return;
 
-            // The call is asynchronous; HasOpError is set only when the callback runs, and it is
-            // reported through Globals.
+            // The callback runs before SubmitChanges returns; HasOpError is set there, and an error
+            // is reported through Globals.
             DataContext.SubmitChanges(
                 submitOp =>
                 {

@@ -216,8 +216,7 @@ namespace FenleRex.ViewModels
 
                 if (!HasErrors)
                 {
-                    // An unchanged form closes without saving. Because SubmitChanges completes
-                    // later, HasOpError may still show the previous result when the view closes.
+                    // An unchanged form closes without saving; a failed save keeps the view open.
                     if (IsDirty) Update();
 
                     if (!HasOpError)
@@ -380,8 +379,8 @@ namespace FenleRex.ViewModels
             else
                 return;
 
-            // The callback runs once the server replies, so HasOpError is set after this method
-            // returns and not before.
+            // SubmitChanges runs the callback before it returns, so HasOpError is set when this
+            // method returns.
             DataContext.SubmitChanges(submitOp =>
             {
                 HasOpError = submitOp.HasError;

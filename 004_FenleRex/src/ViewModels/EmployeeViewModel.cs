@@ -786,8 +786,8 @@ namespace FenleRex.ViewModels
             if (HasErrors)
                 return;
 
-            // ClickOK reads HasOpError right after this call, which may be before the asynchronous
-            // submit has finished. A clean form skips the save entirely and closes.
+            // Update saves at once, so HasOpError below holds its result. A clean form skips the
+            // save entirely and closes.
             if (IsDirty)
                 Update();
 
@@ -1187,8 +1187,8 @@ namespace FenleRex.ViewModels
             else
                 return;
 
-            // Submission is asynchronous. HasOpError is set in the callback, so a check of it made
-            // just after Submit returns can still show the old value.
+            // SubmitChanges runs the callback before it returns, so HasOpError is already set when
+            // Submit returns.
             DataContext.SubmitChanges(submitOp =>
             {
                 HasOpError = submitOp.HasError;

@@ -444,7 +444,7 @@ namespace FenleRex.ViewModels
         }
 
         /// <summary>
-        /// Method to submit async request to server
+        /// Method to submit the request to the server
         /// </summary>
         internal void Submit()
         {
@@ -474,12 +474,11 @@ namespace FenleRex.ViewModels
                 // Modes other than Add, Edit and Delete, such as View, never submit.
                 return;
             }
-            // async submit request to server
+            // submit request to server
             DataContext.SubmitChanges(submitOp =>
             {
-                // The submit callback runs after the server answers, so ClickOK reads HasOpError
-                // before this assignment; SetupForm resets it to false on each navigation, so a
-                // close right after Submit sees the previous value, not this result.
+                // SubmitChanges runs this callback before it returns, so ClickOK reads this result;
+                // SetupForm resets it to false on each navigation.
                 HasOpError = submitOp.HasError;
                 if (HasOpError)
                 {

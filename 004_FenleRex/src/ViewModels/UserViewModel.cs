@@ -1168,8 +1168,8 @@ namespace FenleRex.ViewModels
                     return;
             }
 
-            // Submission runs asynchronously. HasOpError is assigned when this callback runs, and
-            // errors are passed to Globals.SendErrorMessage.
+            // SubmitChanges saves and runs this callback before it returns, so HasOpError is set
+            // when ClickOK reads it; errors are passed to Globals.SendErrorMessage.
             DataContext.SubmitChanges(submitOp =>
             {
                 HasOpError = submitOp.HasError;

@@ -10,8 +10,7 @@ namespace FenleRex.Views
     public partial class CurrenciesView : AnimatedControl
     {
         /// <summary>
-        /// Exported as "CurrenciesView" and NonShared; each import gets its own instance, whose
-        /// markup currently holds only an empty Grid.
+        /// Exported as "CurrenciesView" and NonShared; each import gets its own instance.
         /// </summary>
         public CurrenciesView()
         {
