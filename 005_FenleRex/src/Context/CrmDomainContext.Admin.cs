@@ -62,8 +62,10 @@ namespace FenleRex.Context
                 users = users.Where(u => u.phone_work.StartsWith(anyPhone) || u.phone_mobile.StartsWith(anyPhone)
                     || u.phone_home.StartsWith(anyPhone) || u.phone_other.StartsWith(anyPhone) || u.phone_fax.StartsWith(anyPhone));
             if (anyEmail.Length > 0)
-                users = users.Where(u => ObjectContext.email_addr_bean_rel.Any(r => r.bean_id == u.id && r.bean_module == "Users" && r.deleted == false
-                    && ObjectContext.email_addresses.Any(e => e.id == r.email_address_id && e.email_address.StartsWith(anyEmail))));
+            {
+                var ids = BeansWithEmail("Users", anyEmail);
+                users = users.Where(u => ids.Contains(u.id));
+            }
             if (!employees && CriteriaValue(criteria, "IsAdmin").Equals("true", StringComparison.OrdinalIgnoreCase))
                 users = users.Where(u => u.is_admin == true);
             return users;
@@ -132,36 +134,6 @@ namespace FenleRex.Context
         }
 
         /// <summary>
-        /// The user's live e-mail links, primary first, each with its one address.
-        /// </summary>
-        private List<EmailAddressBeanItem> LoadUserEmailBeans(string id)
-        {
-            var rows = (from r in ObjectContext.email_addr_bean_rel
-                        where r.bean_id == id && r.bean_module == "Users" && r.deleted == false
-                        join e in ObjectContext.email_addresses on r.email_address_id equals e.id
-                        where e.deleted == false
-                        orderby r.primary_address descending, r.date_created
-                        select new { r, e }).ToList();
-            return rows.Select(x => new EmailAddressBeanItem
-            {
-                Id = x.r.id,
-                BeanId = x.r.bean_id,
-                EmailAddressId = x.r.email_address_id,
-                Primary = ((bool?)x.r.primary_address) ?? false,
-                EmailAddresses = new List<EmailAddressItem>
-                {
-                    new EmailAddressItem
-                    {
-                        Id = x.e.id,
-                        EmailAddress = x.e.email_address,
-                        OptedOut = ((bool?)x.e.opt_out) ?? false,
-                        Invalid = ((bool?)x.e.invalid_email) ?? false
-                    }
-                }
-            }).ToList();
-        }
-
-        /// <summary>
         /// The stored password hash is not handed out; UpdateUserItem keeps it.
         /// </summary>
         public IQueryable<UserItem> GetUserItem(string id)
@@ -200,7 +172,7 @@ namespace FenleRex.Context
                     AddressPostalCode = u.address_postalcode,
                     AddressCountry = u.address_country,
                     Description = u.description,
-                    EmailAddressBeans = LoadUserEmailBeans(u.id)
+                    EmailAddressBeans = GetEmailAddressBeans("Users", u.id)
                 });
             }
             return items.AsQueryable();
@@ -241,7 +213,7 @@ namespace FenleRex.Context
                     AddressPostalCode = u.address_postalcode,
                     AddressCountry = u.address_country,
                     Description = u.description,
-                    EmailAddressBeans = LoadUserEmailBeans(u.id)
+                    EmailAddressBeans = GetEmailAddressBeans("Users", u.id)
                 });
             }
             return items.AsQueryable();
