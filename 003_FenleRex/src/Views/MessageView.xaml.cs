@@ -4,10 +4,12 @@ using FenleRex.Controls;
 namespace FenleRex.Views
 {
     [Export("MessageView")]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class MessageView : AnimatedControl
     {
         /// <summary>
-        /// Without a creation policy, MEF may share one instance among importers.
+        /// Asked from forms in the main region and in home dashlet regions (and by the reminder), so
+        /// each region gets its own instance.
         /// </summary>
         public MessageView()
         {
