@@ -52,11 +52,6 @@ namespace Microsoft.Practices.Prism
             }
         }
 
-        public int Count
-        {
-            get { return entries.Count; }
-        }
-
         public void Add(string key, string value)
         {
             entries.Add(new KeyValuePair<string, string>(key, value));

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using CommonServiceLocator;
 using Microsoft.Practices.Prism.Regions;
@@ -14,12 +13,8 @@ namespace FenleRex.Tests
         public IRegion this[string regionName] => this;
         public bool ContainsRegionWithName(string regionName) => regionName == "MainContent";
         public void Add(IRegion region) { }
-        public bool Remove(string regionName) => false;
-        public IEnumerator<IRegion> GetEnumerator() { yield return this; }
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public string Name => "MainContent";
         public IRegionManager RegionManager { get { return this; } set { } }
-        public IEnumerable<object> Views => new object[0];
         public IEnumerable<object> ActiveViews => new object[0];
         public IRegionNavigationService NavigationService => this;
         public void Add(object view, string viewName) { }

@@ -89,15 +89,5 @@ namespace Microsoft.Practices.Prism.Commands
                 throw new ArgumentNullException("executeMethod");
             }
         }
-
-        public bool CanExecute()
-        {
-            return CanExecute(null);
-        }
-
-        public void Execute()
-        {
-            Execute(null);
-        }
     }
 }

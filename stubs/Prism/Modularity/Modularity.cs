@@ -23,10 +23,6 @@ namespace Microsoft.Practices.Prism.Modularity
     /// <summary>A module the catalog knows: its name and its assembly-qualified type name.</summary>
     public class ModuleInfo
     {
-        public ModuleInfo()
-        {
-        }
-
         public ModuleInfo(string moduleName, string moduleType)
         {
             ModuleName = moduleName;
@@ -36,9 +32,6 @@ namespace Microsoft.Practices.Prism.Modularity
         public string ModuleName { get; set; }
 
         public string ModuleType { get; set; }
-
-        /// <summary>The assembly file the module comes from (informational).</summary>
-        public string Ref { get; set; }
 
         public InitializationMode InitializationMode { get; set; }
     }
@@ -96,7 +89,6 @@ namespace Microsoft.Practices.Prism.Modularity
             {
                 AddModule(new ModuleInfo(element.ModuleName, element.ModuleType)
                 {
-                    Ref = element.AssemblyFile,
                     InitializationMode = element.StartupLoaded ? InitializationMode.WhenAvailable : InitializationMode.OnDemand
                 });
             }
@@ -153,6 +145,7 @@ namespace Microsoft.Practices.Prism.Modularity
             get { return (string)this["moduleType"]; }
         }
 
+        // Declared so the configuration accepts the attribute; the module is found by its type.
         [ConfigurationProperty("assemblyFile", IsRequired = false)]
         public string AssemblyFile
         {

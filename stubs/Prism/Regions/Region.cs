@@ -16,8 +16,6 @@ namespace Microsoft.Practices.Prism.Regions
 
         IRegionManager RegionManager { get; set; }
 
-        IEnumerable<object> Views { get; }
-
         IEnumerable<object> ActiveViews { get; }
 
         IRegionNavigationService NavigationService { get; }
@@ -55,15 +53,12 @@ namespace Microsoft.Practices.Prism.Regions
         public NavigationContext(IRegionNavigationService navigationService, Uri uri)
         {
             NavigationService = navigationService;
-            Uri = uri;
             var text = uri.OriginalString;
             var at = text.IndexOf('?');
             Parameters = new UriQuery(at < 0 ? null : text.Substring(at + 1));
         }
 
         public IRegionNavigationService NavigationService { get; private set; }
-
-        public Uri Uri { get; private set; }
 
         /// <summary>The query of the target (url-decoded); a missing key gives null.</summary>
         public UriQuery Parameters { get; private set; }
@@ -109,11 +104,6 @@ namespace Microsoft.Practices.Prism.Regions
         public string Name { get; private set; }
 
         public IRegionManager RegionManager { get; set; }
-
-        public IEnumerable<object> Views
-        {
-            get { return views.Select(v => v.Value).ToList(); }
-        }
 
         public IEnumerable<object> ActiveViews
         {

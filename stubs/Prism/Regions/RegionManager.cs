@@ -1,7 +1,6 @@
 // Stand-in for Prism 4 (Microsoft.Practices.Prism.Regions), written from the project's callers:
 // only the members the FenleRex code calls. Not the original library.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -19,7 +18,7 @@ namespace Microsoft.Practices.Prism.Regions
         IRegionCollection Regions { get; }
     }
 
-    public interface IRegionCollection : IEnumerable<IRegion>
+    public interface IRegionCollection
     {
         /// <summary>The region of that name; throws KeyNotFoundException when there is none.</summary>
         IRegion this[string regionName] { get; }
@@ -28,8 +27,6 @@ namespace Microsoft.Practices.Prism.Regions
 
         /// <summary>Registers a region; one of the same name is replaced.</summary>
         void Add(IRegion region);
-
-        bool Remove(string regionName);
     }
 
     /// <summary>
@@ -203,22 +200,6 @@ namespace Microsoft.Practices.Prism.Regions
             {
                 regions[region.Name] = region;
                 region.RegionManager = owner;
-            }
-
-            public bool Remove(string regionName)
-            {
-                return regions.Remove(regionName);
-            }
-
-            public IEnumerator<IRegion> GetEnumerator()
-            {
-                UpdateRegions();
-                return regions.Values.ToList().GetEnumerator();
-            }
-
-            IEnumerator IEnumerable.GetEnumerator()
-            {
-                return GetEnumerator();
             }
         }
     }
