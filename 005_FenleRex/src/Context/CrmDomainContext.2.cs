@@ -43,9 +43,12 @@ namespace FenleRex.Context
             entity.date_modified = item.DateModified;
             entity.name = item.Subject;
             entity.date_start = item.StartDateTime;
-            // The end is start plus duration, with a null hour or minute count taken as zero, as
-            // for meetings. StartDateTime must not be null, or .Value throws.
-            entity.date_end = item.StartDateTime.Value.AddHours(item.DurationHours ?? 0).AddMinutes(item.DurationMinutes ?? 0);
+            // The end is start plus duration, with a null hour or minute count taken as zero, and
+            // then cut to midnight by .Date, so only the day survives. For example, a start of
+            // 14:30 with 1 h 45 min gives 16:15, which is stored as 00:00 of that day. A start at
+            // 23:00 lasting 2 h is stored as the next day. StartDateTime must not be null, or
+            // .Value throws.
+            entity.date_end = item.StartDateTime.Value.AddHours(item.DurationHours ?? 0).AddMinutes(item.DurationMinutes ?? 0).Date;
             entity.assigned_user_id = ObjectContext.users.Where(u => u.user_name == item.AssignedTo && u.deleted == false).Select(u => u.id).FirstOrDefault();
             entity.duration_hours = item.DurationHours;
             entity.duration_minutes = item.DurationMinutes;

@@ -562,7 +562,10 @@ CREATE TABLE email_addr_bean_rel (
 );
 
 CREATE TABLE accounts_bugs (
-    id nvarchar(36) NOT NULL PRIMARY KEY
+    id nvarchar(36) NOT NULL PRIMARY KEY,
+    deleted bit NULL DEFAULT 0,
+    date_modified datetime2 NULL,
+    bug_id nvarchar(36) NULL
 );
 
 CREATE TABLE accounts_cases (
@@ -598,17 +601,23 @@ CREATE TABLE campaign_trkrs (
 );
 
 CREATE TABLE cases_bugs (
-    id nvarchar(36) NOT NULL PRIMARY KEY
+    id nvarchar(36) NOT NULL PRIMARY KEY,
+    deleted bit NULL DEFAULT 0,
+    date_modified datetime2 NULL,
+    bug_id nvarchar(36) NULL
 );
 
 CREATE TABLE contacts_bugs (
-    id nvarchar(36) NOT NULL PRIMARY KEY
+    id nvarchar(36) NOT NULL PRIMARY KEY,
+    deleted bit NULL DEFAULT 0,
+    date_modified datetime2 NULL,
+    bug_id nvarchar(36) NULL
 );
 
 CREATE TABLE contacts_cases (
     id nvarchar(36) NOT NULL PRIMARY KEY,
     deleted bit NULL DEFAULT 0,
-    date_modified datetime NULL,
+    date_modified datetime2 NULL,
     case_id nvarchar(36) NULL,
     contact_id nvarchar(36) NULL
 );
@@ -656,7 +665,7 @@ CREATE TABLE emails (
 CREATE TABLE emails_beans (
     id nvarchar(36) NOT NULL PRIMARY KEY,
     deleted bit NULL DEFAULT 0,
-    date_modified datetime NULL,
+    date_modified datetime2 NULL,
     bean_id nvarchar(36) NULL,
     bean_module nvarchar(100) NULL
 );
@@ -716,7 +725,7 @@ CREATE TABLE linked_documents (
 CREATE TABLE opportunities_contacts (
     id nvarchar(36) NOT NULL PRIMARY KEY,
     deleted bit NULL DEFAULT 0,
-    date_modified datetime NULL,
+    date_modified datetime2 NULL,
     opportunity_id nvarchar(36) NULL,
     contact_id nvarchar(36) NULL
 );
@@ -738,7 +747,10 @@ CREATE TABLE projects_accounts (
 );
 
 CREATE TABLE projects_bugs (
-    id nvarchar(36) NOT NULL PRIMARY KEY
+    id nvarchar(36) NOT NULL PRIMARY KEY,
+    deleted bit NULL DEFAULT 0,
+    date_modified datetime2 NULL,
+    bug_id nvarchar(36) NULL
 );
 
 CREATE TABLE projects_cases (
@@ -752,7 +764,7 @@ CREATE TABLE projects_contacts (
 CREATE TABLE projects_opportunities (
     id nvarchar(36) NOT NULL PRIMARY KEY,
     deleted bit NULL DEFAULT 0,
-    date_modified datetime NULL,
+    date_modified datetime2 NULL,
     opportunity_id nvarchar(36) NULL
 );
 
