@@ -337,7 +337,7 @@ namespace FenleRex.Helpers
 			string sqlDateTimeString = string.Empty;
 
 			if (dateTime.HasValue)
-				sqlDateTimeString = dateTime.Value.ToString(sqlFormatString);
+				sqlDateTimeString = dateTime.Value.ToString(sqlFormatString, System.Globalization.CultureInfo.InvariantCulture);
 
 			return sqlDateTimeString;
 		}
