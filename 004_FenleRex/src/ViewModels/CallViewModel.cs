@@ -505,7 +505,7 @@ namespace FenleRex.ViewModels
 
             // A stored ReminderTime of -1 means no reminder. MapToEntity writes -1 back when
             // Reminder is off. Otherwise ReminderTime keeps the default "60" set by
-            // PopulateCombos.
+            // Clear.
             int? time = webItem.ReminderTime;
             Reminder = time == -1 ? false : true;
             if (Reminder)

@@ -1053,13 +1053,16 @@ namespace FenleRex.Helpers
             }
             if (string.IsNullOrWhiteSpace(command)) return;
 
-            // The "%1" placeholder is removed, and the quoted full path is passed as a separate
-            // argument instead. Any other text in the registered command string stays part of the
-            // file name handed to Process.Start.
+            // The "%1" placeholder (quoted or not) is removed, and the quoted full path is passed as
+            // a separate argument instead; a program path left in quotes is unquoted. Any other
+            // text in the registered command string stays part of the file name handed to
+            // Process.Start.
             if (command.Contains("%1"))
             {
-                command = command.Replace("%1", "");
+                command = command.Replace("\"%1\"", "").Replace("%1", "").Trim();
             }
+            if (command.Length > 1 && command.StartsWith("\"") && command.EndsWith("\""))
+                command = command.Trim('"');
 
             // Execute the handling program with the attachment.
             try
