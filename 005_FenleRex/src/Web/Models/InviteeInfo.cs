@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 
 namespace FenleRex.Web.Models
@@ -5,7 +6,7 @@ namespace FenleRex.Web.Models
 	/// <summary>
 	/// Candidate invitee row; IsAdded tells whether the person is already on the invite list.
 	/// </summary>
-	public class InviteeInfo
+	public class InviteeInfo : INotifyPropertyChanged
     {
         [Key()]
         public string Id { get; set; }
@@ -15,8 +16,15 @@ namespace FenleRex.Web.Models
         public string EmailAddress { get; set; }
         public string PhoneWork { get; set; }
         /// <summary>
-        /// Plain bool, so a new row starts as not added.
+        /// A new row starts as not added; a change is announced, so the invitee grid shows it.
         /// </summary>
-        public bool IsAdded { get; set; }
+        public bool IsAdded
+        {
+            get { return isAdded; }
+            set { isAdded = value; var handler = PropertyChanged; if (handler != null) handler(this, new PropertyChangedEventArgs("IsAdded")); }
+        }
+        private bool isAdded;
+
+        public event PropertyChangedEventHandler PropertyChanged;
 	}
 }
