@@ -501,7 +501,7 @@ namespace FenleRex.ViewModels
             AssignedTo = webItem.AssignedTo;
 
             DurationHours = webItem.DurationHours.ToString();
-            DurationMinute = webItem.DurationMinutes.ToString();
+            DurationMinute = string.Format("{0:00}", webItem.DurationMinutes);
 
             // A stored ReminderTime of -1 means no reminder. MapToEntity writes -1 back when
             // Reminder is off. Otherwise ReminderTime keeps the default "60" set by

@@ -1133,7 +1133,7 @@ namespace FenleRex.ViewModels
             AMPMDesignator = info.AMPMDesignator;
             AssignedTo = webItem.AssignedTo;
             DurationHours = webItem.DurationHours.ToString();
-            DurationMinute = webItem.DurationMinutes.ToString();
+            DurationMinute = string.Format("{0:00}", webItem.DurationMinutes);
 
             int? remindTime = webItem.ReminderTime;
             // Only a stored -1 means no reminder. A null ReminderTime still turns Reminder on,
