@@ -606,8 +606,8 @@ namespace FenleRex.ViewModels
 
             // A reload value of "0" keeps the current page and filter as they are. It also skips
             // refreshing userId and isAdmin, so they keep the values from the last full
-            // navigation.
-            if (reload == "0")
+            // navigation; a list never loaded yet (entered back from My Account) loads in full.
+            if (reload == "0" && userId != null)
             {
                 return;
             }
