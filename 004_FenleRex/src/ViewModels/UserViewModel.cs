@@ -700,7 +700,7 @@ namespace FenleRex.ViewModels
             AddressCountry = string.Empty;
 
             EmailAddress1 = string.Empty;
-            Primary1 = false;
+            Primary1 = true;
             OptedOut1 = false;
             Invalid1 = false;
 
