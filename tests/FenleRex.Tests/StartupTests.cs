@@ -200,8 +200,8 @@ namespace FenleRex.Tests
             Assert.Contains("DESC", sql);
         }
 
-        // Job 11: the poll reads planned calls and meetings of the user whose reminder is on and
-        // not dismissed (-1).
+        // Job 11: the poll reads planned calls and meetings of the user whose reminder is on, not
+        // dismissed (-1) and due, also once they have started (shown as overdue).
         [Fact]
         public void ReminderQuerySkipsDismissedAndHeldItems()
         {
@@ -211,6 +211,7 @@ namespace FenleRex.Tests
             Assert.Contains("NOT ((-1 = [Extent1].[reminder_time])", sql);
             Assert.Contains("NOT ((-1 = [Extent3].[reminder_time])", sql);
             Assert.Contains("N'Planned'", sql);
+            Assert.Contains("(DATEADD (second,  -([Extent1].[reminder_time]), [Extent1].[date_start])) <= @p__linq__", sql);
         }
     }
 }

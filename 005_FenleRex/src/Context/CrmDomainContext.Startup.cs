@@ -1,4 +1,5 @@
 using System;
+using System.Data.Entity;
 using System.Linq;
 using FenleRex.Web.Models;
 
@@ -131,21 +132,22 @@ namespace FenleRex.Context
         #region Reminders
 
         /// <summary>
-        /// Planned calls and meetings of the user (assigned or invited), not deleted, still to start,
-        /// whose reminder is set and not dismissed (reminder_time -1). ReminderType is "Calls" or
+        /// Planned calls and meetings of the user (assigned or invited), not deleted, whose reminder
+        /// is set, not dismissed (reminder_time -1) and due (start less reminder seconds), started
+        /// or not: the dispatcher shows those past their start as overdue. ReminderType is "Calls" or
         /// "Meetings", as UpdateReminder expects; the dispatcher decides which are due.
         /// </summary>
         public IQueryable<ReminderInfo> GetReminderInfo(string userId, DateTime nowUtc)
         {
             var calls = from c in ObjectContext.calls
-                        where c.deleted == false && c.status == "Planned" && c.date_start >= nowUtc
+                        where c.deleted == false && c.status == "Planned" && DbFunctions.AddSeconds(c.date_start, -c.reminder_time) <= nowUtc
                               && c.reminder_time != null && c.reminder_time != -1
                               && (c.assigned_user_id == userId
                                   || ObjectContext.calls_users.Any(r => r.call_id == c.id && r.user_id == userId && r.deleted == false))
                         select new ReminderInfo { Id = c.id, ReminderType = "Calls", Subject = c.name, StartDateTime = c.date_start, ReminderTime = c.reminder_time };
 
             var meetings = from m in ObjectContext.meetings
-                           where m.deleted == false && m.status == "Planned" && m.date_start >= nowUtc
+                           where m.deleted == false && m.status == "Planned" && DbFunctions.AddSeconds(m.date_start, -m.reminder_time) <= nowUtc
                                  && m.reminder_time != null && m.reminder_time != -1
                                  && (m.assigned_user_id == userId
                                      || ObjectContext.meetings_users.Any(r => r.meeting_id == m.id && r.user_id == userId && r.deleted == false))
