@@ -22,20 +22,13 @@ namespace FenleRex.Context
 
         /// <summary>
         /// Every record an activity can be related to, under the singular type names the forms
-        /// store in parent_type, with the name GetParentName gives it.
+        /// store in parent_type, with the name GetParentName gives it (the rows of GetParentRows).
         /// </summary>
         private IQueryable<ActivityParent> ActivityParents()
         {
-            var o = ObjectContext;
-            return o.accounts.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Account", Name = x.name })
-                .Concat(o.bugs.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Bug Tracker", Name = x.name }))
-                .Concat(o.calls.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Call", Name = x.name }))
-                .Concat(o.cases.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Case", Name = x.name }))
-                .Concat(o.contacts.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Contact", Name = ((x.first_name ?? "") + " " + (x.last_name ?? "")).Trim() }))
-                .Concat(o.leads.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Lead", Name = ((x.first_name ?? "") + " " + (x.last_name ?? "")).Trim() }))
-                .Concat(o.meetings.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Meeting", Name = x.name }))
-                .Concat(o.opportunities.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Opportunity", Name = x.name }))
-                .Concat(o.tasks.Where(x => x.deleted == false).Select(x => new ActivityParent { Id = x.id, Type = "Task", Name = x.name }));
+            return new[] { "Account", "Bug Tracker", "Call", "Case", "Contact", "Lead", "Meeting", "Opportunity", "Task" }
+                .Select(type => GetParentRows(type).Select(p => new ActivityParent { Id = p.Id, Type = type, Name = p.ParentName }))
+                .Aggregate(Queryable.Concat);
         }
 
         /// <summary>
