@@ -37,6 +37,11 @@ namespace FenleRex.Tests
             Assert.DoesNotContain("[website] LIKE", sql);
             Assert.DoesNotContain("[industry] =", sql);
             Assert.DoesNotContain("[assigned_user_id] =", sql);
+            // Each filter sends its own value.
+            var values = TestDb.ParameterValues(TestDb.NewContext().GetAccountInfo(Search(vm.SearchCommand, vm.Data)));
+            Assert.Contains("Acme%", values);
+            Assert.Contains("Paris%", values);
+            Assert.Contains("Customer", values);
         }
 
         [Fact]

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Data.Common;
+using System.Data.Entity.Core.Objects;
+using System.Linq;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.SqlServer;
@@ -19,6 +22,18 @@ namespace FenleRex.Tests
         public static CrmDomainContext NewContext()
         {
             return new CrmDomainContext();
+        }
+
+        /// <summary>
+        /// The values EF would send with a query's SQL (its p__linq__ parameters), in order.
+        /// </summary>
+        public static List<object> ParameterValues(IQueryable query)
+        {
+            const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            var internalQuery = query.GetType().GetProperty("InternalQuery", Any).GetValue(query, null);
+            var objectQuery = (ObjectQuery)internalQuery.GetType().GetProperty("ObjectQuery", Any).GetValue(internalQuery, null);
+            objectQuery.ToTraceString();
+            return objectQuery.Parameters.Select(p => p.Value).ToList();
         }
 
         /// <summary>

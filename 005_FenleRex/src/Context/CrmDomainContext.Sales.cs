@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Xml.Linq;
 using FenleRex.Helpers;
 using FenleRex.Web.Models;
@@ -45,6 +46,16 @@ namespace FenleRex.Context
         {
             string value;
             return criteria.TryGetValue(name, out value) ? value : null;
+        }
+
+        /// <summary>
+        /// Narrows the query by the criterion when it has a value. Each call captures its own
+        /// value, so the filters of one list keep their own values when the query runs.
+        /// </summary>
+        private static IQueryable<T> Filter<T>(IQueryable<T> query, Dictionary<string, string> criteria, string name, Func<string, Expression<Func<T, bool>>> predicate)
+        {
+            string value = Criterion(criteria, name);
+            return value == null ? query : query.Where(predicate(value));
         }
 
         /// <summary>
@@ -108,32 +119,32 @@ namespace FenleRex.Context
             var c = ReadCriteria(searchCriteria);
             IQueryable<account> q = ObjectContext.accounts.Where(a => a.deleted == false);
             string v;
-            if ((v = Criterion(c, "AccountName")) != null) q = q.Where(a => a.name.StartsWith(v));
-            if ((v = Criterion(c, "BillingCity")) != null) q = q.Where(a => a.billing_address_city.StartsWith(v));
-            if ((v = Criterion(c, "PhoneOffice")) != null) q = q.Where(a => a.phone_office.StartsWith(v));
-            if ((v = Criterion(c, "BillingStreet")) != null) q = q.Where(a => a.billing_address_street.StartsWith(v));
-            if ((v = Criterion(c, "BillingCountry")) != null) q = q.Where(a => a.billing_address_country.StartsWith(v));
-            if ((v = Criterion(c, "AnyAddress")) != null) q = q.Where(a => a.billing_address_street.StartsWith(v) || a.shipping_address_street.StartsWith(v));
-            if ((v = Criterion(c, "AnyPhone")) != null) q = q.Where(a => a.phone_office.StartsWith(v) || a.phone_alternate.StartsWith(v) || a.phone_fax.StartsWith(v));
-            if ((v = Criterion(c, "Website")) != null) q = q.Where(a => a.website.StartsWith(v));
-            if ((v = Criterion(c, "City")) != null) q = q.Where(a => a.billing_address_city.StartsWith(v) || a.shipping_address_city.StartsWith(v));
-            if ((v = Criterion(c, "State")) != null) q = q.Where(a => a.billing_address_state.StartsWith(v) || a.shipping_address_state.StartsWith(v));
-            if ((v = Criterion(c, "PostalCode")) != null) q = q.Where(a => a.billing_address_postalcode.StartsWith(v) || a.shipping_address_postalcode.StartsWith(v));
-            if ((v = Criterion(c, "Country")) != null) q = q.Where(a => a.billing_address_country.StartsWith(v) || a.shipping_address_country.StartsWith(v));
+            q = Filter(q, c, "AccountName", v => a => a.name.StartsWith(v));
+            q = Filter(q, c, "BillingCity", v => a => a.billing_address_city.StartsWith(v));
+            q = Filter(q, c, "PhoneOffice", v => a => a.phone_office.StartsWith(v));
+            q = Filter(q, c, "BillingStreet", v => a => a.billing_address_street.StartsWith(v));
+            q = Filter(q, c, "BillingCountry", v => a => a.billing_address_country.StartsWith(v));
+            q = Filter(q, c, "AnyAddress", v => a => a.billing_address_street.StartsWith(v) || a.shipping_address_street.StartsWith(v));
+            q = Filter(q, c, "AnyPhone", v => a => a.phone_office.StartsWith(v) || a.phone_alternate.StartsWith(v) || a.phone_fax.StartsWith(v));
+            q = Filter(q, c, "Website", v => a => a.website.StartsWith(v));
+            q = Filter(q, c, "City", v => a => a.billing_address_city.StartsWith(v) || a.shipping_address_city.StartsWith(v));
+            q = Filter(q, c, "State", v => a => a.billing_address_state.StartsWith(v) || a.shipping_address_state.StartsWith(v));
+            q = Filter(q, c, "PostalCode", v => a => a.billing_address_postalcode.StartsWith(v) || a.shipping_address_postalcode.StartsWith(v));
+            q = Filter(q, c, "Country", v => a => a.billing_address_country.StartsWith(v) || a.shipping_address_country.StartsWith(v));
             if ((v = Criterion(c, "AnyEmail")) != null)
             {
                 var ids = BeansWithEmail("Accounts", v);
                 q = q.Where(a => ids.Contains(a.id));
             }
-            if ((v = Criterion(c, "AnnualRevenue")) != null) q = q.Where(a => a.annual_revenue.StartsWith(v));
-            if ((v = Criterion(c, "Employees")) != null) q = q.Where(a => a.employees.StartsWith(v));
-            if ((v = Criterion(c, "TickerSymbol")) != null) q = q.Where(a => a.ticker_symbol.StartsWith(v));
-            if ((v = Criterion(c, "SICCode")) != null) q = q.Where(a => a.sic_code.StartsWith(v));
-            if ((v = Criterion(c, "Rating")) != null) q = q.Where(a => a.rating.StartsWith(v));
-            if ((v = Criterion(c, "Ownership")) != null) q = q.Where(a => a.ownership.StartsWith(v));
-            if ((v = Criterion(c, "UserID")) != null) q = q.Where(a => a.assigned_user_id == v);
-            if ((v = Criterion(c, "AccountType")) != null) q = q.Where(a => a.account_type == v);
-            if ((v = Criterion(c, "Industry")) != null) q = q.Where(a => a.industry == v);
+            q = Filter(q, c, "AnnualRevenue", v => a => a.annual_revenue.StartsWith(v));
+            q = Filter(q, c, "Employees", v => a => a.employees.StartsWith(v));
+            q = Filter(q, c, "TickerSymbol", v => a => a.ticker_symbol.StartsWith(v));
+            q = Filter(q, c, "SICCode", v => a => a.sic_code.StartsWith(v));
+            q = Filter(q, c, "Rating", v => a => a.rating.StartsWith(v));
+            q = Filter(q, c, "Ownership", v => a => a.ownership.StartsWith(v));
+            q = Filter(q, c, "UserID", v => a => a.assigned_user_id == v);
+            q = Filter(q, c, "AccountType", v => a => a.account_type == v);
+            q = Filter(q, c, "Industry", v => a => a.industry == v);
             return q;
         }
 
@@ -263,29 +274,29 @@ namespace FenleRex.Context
             var c = ReadCriteria(searchCriteria);
             var q = ContactRows();
             string v;
-            if ((v = Criterion(c, "FirstName")) != null) q = q.Where(r => r.Contact.first_name.StartsWith(v));
-            if ((v = Criterion(c, "LastName")) != null) q = q.Where(r => r.Contact.last_name.StartsWith(v));
-            if ((v = Criterion(c, "AccountName")) != null) q = q.Where(r => r.AccountName.StartsWith(v));
-            if ((v = Criterion(c, "Assistant")) != null) q = q.Where(r => r.Contact.assistant.StartsWith(v));
-            if ((v = Criterion(c, "AnyAddress")) != null) q = q.Where(r => r.Contact.primary_address_street.StartsWith(v) || r.Contact.alt_address_street.StartsWith(v));
-            if ((v = Criterion(c, "City")) != null) q = q.Where(r => r.Contact.primary_address_city.StartsWith(v) || r.Contact.alt_address_city.StartsWith(v));
-            if ((v = Criterion(c, "State")) != null) q = q.Where(r => r.Contact.primary_address_state.StartsWith(v) || r.Contact.alt_address_state.StartsWith(v));
-            if ((v = Criterion(c, "PostalCode")) != null) q = q.Where(r => r.Contact.primary_address_postalcode.StartsWith(v) || r.Contact.alt_address_postalcode.StartsWith(v));
-            if ((v = Criterion(c, "Country")) != null) q = q.Where(r => r.Contact.primary_address_country.StartsWith(v) || r.Contact.alt_address_country.StartsWith(v));
+            q = Filter(q, c, "FirstName", v => r => r.Contact.first_name.StartsWith(v));
+            q = Filter(q, c, "LastName", v => r => r.Contact.last_name.StartsWith(v));
+            q = Filter(q, c, "AccountName", v => r => r.AccountName.StartsWith(v));
+            q = Filter(q, c, "Assistant", v => r => r.Contact.assistant.StartsWith(v));
+            q = Filter(q, c, "AnyAddress", v => r => r.Contact.primary_address_street.StartsWith(v) || r.Contact.alt_address_street.StartsWith(v));
+            q = Filter(q, c, "City", v => r => r.Contact.primary_address_city.StartsWith(v) || r.Contact.alt_address_city.StartsWith(v));
+            q = Filter(q, c, "State", v => r => r.Contact.primary_address_state.StartsWith(v) || r.Contact.alt_address_state.StartsWith(v));
+            q = Filter(q, c, "PostalCode", v => r => r.Contact.primary_address_postalcode.StartsWith(v) || r.Contact.alt_address_postalcode.StartsWith(v));
+            q = Filter(q, c, "Country", v => r => r.Contact.primary_address_country.StartsWith(v) || r.Contact.alt_address_country.StartsWith(v));
             bool? doNotCall = YesNo(Criterion(c, "DoNotCall"));
             if (doNotCall.HasValue)
             {
                 bool d = doNotCall.Value;
                 q = q.Where(r => r.Contact.do_not_call == d);
             }
-            if ((v = Criterion(c, "AnyPhone")) != null) q = q.Where(r => r.Contact.phone_work.StartsWith(v) || r.Contact.phone_mobile.StartsWith(v) || r.Contact.phone_home.StartsWith(v) || r.Contact.phone_other.StartsWith(v) || r.Contact.phone_fax.StartsWith(v));
+            q = Filter(q, c, "AnyPhone", v => r => r.Contact.phone_work.StartsWith(v) || r.Contact.phone_mobile.StartsWith(v) || r.Contact.phone_home.StartsWith(v) || r.Contact.phone_other.StartsWith(v) || r.Contact.phone_fax.StartsWith(v));
             if ((v = Criterion(c, "AnyEmail")) != null)
             {
                 var ids = BeansWithEmail("Contacts", v);
                 q = q.Where(r => ids.Contains(r.Contact.id));
             }
-            if ((v = Criterion(c, "LeadSource")) != null) q = q.Where(r => r.Contact.lead_source == v);
-            if ((v = Criterion(c, "UserID")) != null) q = q.Where(r => r.Contact.assigned_user_id == v);
+            q = Filter(q, c, "LeadSource", v => r => r.Contact.lead_source == v);
+            q = Filter(q, c, "UserID", v => r => r.Contact.assigned_user_id == v);
             return q;
         }
 
@@ -413,29 +424,29 @@ namespace FenleRex.Context
             var c = ReadCriteria(searchCriteria);
             IQueryable<lead> q = ObjectContext.leads.Where(l => l.deleted == false);
             string v;
-            if ((v = Criterion(c, "FirstName")) != null) q = q.Where(l => l.first_name.StartsWith(v));
-            if ((v = Criterion(c, "LastName")) != null) q = q.Where(l => l.last_name.StartsWith(v));
-            if ((v = Criterion(c, "AccountName")) != null) q = q.Where(l => l.account_name.StartsWith(v));
-            if ((v = Criterion(c, "AnyAddress")) != null) q = q.Where(l => l.primary_address_street.StartsWith(v) || l.alt_address_street.StartsWith(v));
-            if ((v = Criterion(c, "City")) != null) q = q.Where(l => l.primary_address_city.StartsWith(v) || l.alt_address_city.StartsWith(v));
-            if ((v = Criterion(c, "State")) != null) q = q.Where(l => l.primary_address_state.StartsWith(v) || l.alt_address_state.StartsWith(v));
-            if ((v = Criterion(c, "Country")) != null) q = q.Where(l => l.primary_address_country.StartsWith(v) || l.alt_address_country.StartsWith(v));
-            if ((v = Criterion(c, "PostalCode")) != null) q = q.Where(l => l.primary_address_postalcode.StartsWith(v) || l.alt_address_postalcode.StartsWith(v));
+            q = Filter(q, c, "FirstName", v => l => l.first_name.StartsWith(v));
+            q = Filter(q, c, "LastName", v => l => l.last_name.StartsWith(v));
+            q = Filter(q, c, "AccountName", v => l => l.account_name.StartsWith(v));
+            q = Filter(q, c, "AnyAddress", v => l => l.primary_address_street.StartsWith(v) || l.alt_address_street.StartsWith(v));
+            q = Filter(q, c, "City", v => l => l.primary_address_city.StartsWith(v) || l.alt_address_city.StartsWith(v));
+            q = Filter(q, c, "State", v => l => l.primary_address_state.StartsWith(v) || l.alt_address_state.StartsWith(v));
+            q = Filter(q, c, "Country", v => l => l.primary_address_country.StartsWith(v) || l.alt_address_country.StartsWith(v));
+            q = Filter(q, c, "PostalCode", v => l => l.primary_address_postalcode.StartsWith(v) || l.alt_address_postalcode.StartsWith(v));
             bool? doNotCall = YesNo(Criterion(c, "DoNotCall"));
             if (doNotCall.HasValue)
             {
                 bool d = doNotCall.Value;
                 q = q.Where(l => l.do_not_call == d);
             }
-            if ((v = Criterion(c, "AnyPhone")) != null) q = q.Where(l => l.phone_work.StartsWith(v) || l.phone_mobile.StartsWith(v) || l.phone_home.StartsWith(v) || l.phone_other.StartsWith(v) || l.phone_fax.StartsWith(v));
+            q = Filter(q, c, "AnyPhone", v => l => l.phone_work.StartsWith(v) || l.phone_mobile.StartsWith(v) || l.phone_home.StartsWith(v) || l.phone_other.StartsWith(v) || l.phone_fax.StartsWith(v));
             if ((v = Criterion(c, "AnyEmail")) != null)
             {
                 var ids = BeansWithEmail("Leads", v);
                 q = q.Where(l => ids.Contains(l.id));
             }
-            if ((v = Criterion(c, "LeadSource")) != null) q = q.Where(l => l.lead_source == v);
-            if ((v = Criterion(c, "Status")) != null) q = q.Where(l => l.status == v);
-            if ((v = Criterion(c, "UserID")) != null) q = q.Where(l => l.assigned_user_id == v);
+            q = Filter(q, c, "LeadSource", v => l => l.lead_source == v);
+            q = Filter(q, c, "Status", v => l => l.status == v);
+            q = Filter(q, c, "UserID", v => l => l.assigned_user_id == v);
             return q;
         }
 
@@ -560,9 +571,9 @@ namespace FenleRex.Context
             var c = ReadCriteria(searchCriteria);
             var q = OpportunityRows();
             string v;
-            if ((v = Criterion(c, "OpportunityName")) != null) q = q.Where(r => r.Opportunity.name.StartsWith(v));
-            if ((v = Criterion(c, "OpportunityType")) != null) q = q.Where(r => r.Opportunity.opportunity_type == v);
-            if ((v = Criterion(c, "AccountName")) != null) q = q.Where(r => r.AccountName.StartsWith(v));
+            q = Filter(q, c, "OpportunityName", v => r => r.Opportunity.name.StartsWith(v));
+            q = Filter(q, c, "OpportunityType", v => r => r.Opportunity.opportunity_type == v);
+            q = Filter(q, c, "AccountName", v => r => r.AccountName.StartsWith(v));
             double number;
             if ((v = Criterion(c, "Amount")) != null && double.TryParse(v, NumberStyles.Any, CultureInfo.CurrentCulture, out number))
                 q = q.Where(r => r.Opportunity.amount == number);
@@ -578,10 +589,10 @@ namespace FenleRex.Context
             double probability;
             if ((v = Criterion(c, "Probability")) != null && double.TryParse(v, NumberStyles.Any, CultureInfo.CurrentCulture, out probability))
                 q = q.Where(r => r.Opportunity.probability == probability);
-            if ((v = Criterion(c, "NextStep")) != null) q = q.Where(r => r.Opportunity.next_step.StartsWith(v));
-            if ((v = Criterion(c, "LeadSource")) != null) q = q.Where(r => r.Opportunity.lead_source == v);
-            if ((v = Criterion(c, "SalesStage")) != null) q = q.Where(r => r.Opportunity.sales_stage == v);
-            if ((v = Criterion(c, "UserID")) != null) q = q.Where(r => r.Opportunity.assigned_user_id == v);
+            q = Filter(q, c, "NextStep", v => r => r.Opportunity.next_step.StartsWith(v));
+            q = Filter(q, c, "LeadSource", v => r => r.Opportunity.lead_source == v);
+            q = Filter(q, c, "SalesStage", v => r => r.Opportunity.sales_stage == v);
+            q = Filter(q, c, "UserID", v => r => r.Opportunity.assigned_user_id == v);
             return q;
         }
 
@@ -670,11 +681,10 @@ namespace FenleRex.Context
         {
             var c = ReadCriteria(searchCriteria);
             IQueryable<campaign> q = ObjectContext.campaigns.Where(x => x.deleted == false);
-            string v;
-            if ((v = Criterion(c, "CampaignName")) != null) q = q.Where(x => x.name.StartsWith(v));
-            if ((v = Criterion(c, "Status")) != null) q = q.Where(x => x.status == v);
-            if ((v = Criterion(c, "CampaignType")) != null) q = q.Where(x => x.campaign_type == v);
-            if ((v = Criterion(c, "UserID")) != null) q = q.Where(x => x.assigned_user_id == v);
+            q = Filter(q, c, "CampaignName", v => x => x.name.StartsWith(v));
+            q = Filter(q, c, "Status", v => x => x.status == v);
+            q = Filter(q, c, "CampaignType", v => x => x.campaign_type == v);
+            q = Filter(q, c, "UserID", v => x => x.assigned_user_id == v);
             return from x in q
                    orderby x.name, x.id
                    select new CampaignInfo
