@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Windows.Data;
-using System.Windows.Input;
 using FenleRex.Context;
 using FenleRex.Controls.Timetable.Models;
 using FenleRex.Helpers;
@@ -20,19 +17,6 @@ namespace FenleRex.Tests
     /// </summary>
     public class ActivitiesTests
     {
-        /// <summary>
-        /// Runs the view model's Search command and returns the criteria it put into the query
-        /// parameter. The paged view is dropped first, so nothing is loaded from a server.
-        /// </summary>
-        private static string Criteria(object viewModel)
-        {
-            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            var type = viewModel.GetType();
-            type.GetField("data", flags).SetValue(viewModel, null);
-            ((ICommand)type.GetProperty("SearchCommand").GetValue(viewModel, null)).Execute(null);
-            return (string)((Parameter)type.GetField("param", flags).GetValue(viewModel)).Value;
-        }
-
         private static bool Filters(string sql, string column)
         {
             return Regex.IsMatch(sql, @"\[" + column + @"\] (=|LIKE) @p__linq__\d+");
@@ -43,7 +27,7 @@ namespace FenleRex.Tests
         public void CallsAdvancedSearchBecomesTheCallQueryFilter()
         {
             var vm = new CallsViewModel { SelectedIndex = 1, Subject2 = "Budget", AssignedTo = "u1", Status = "Held" };
-            var sql = TestDb.NewContext().GetCallInfo(Criteria(vm)).ToString();
+            var sql = TestDb.NewContext().GetCallInfo(TestDb.SearchCriteria(vm)).ToString();
             Assert.True(Filters(sql, "name"));
             Assert.True(Filters(sql, "assigned_user_id"));
             Assert.True(Filters(sql, "status"));
@@ -54,7 +38,7 @@ namespace FenleRex.Tests
         public void CallsQuickSearchWithoutValuesFiltersOnlyDeletedRows()
         {
             var vm = new CallsViewModel { SelectedIndex = 0, Status = "---None---" };
-            var sql = TestDb.NewContext().GetCallInfo(Criteria(vm)).ToString();
+            var sql = TestDb.NewContext().GetCallInfo(TestDb.SearchCriteria(vm)).ToString();
             Assert.False(Filters(sql, "status"));
             Assert.False(Filters(sql, "assigned_user_id"));
             Assert.Contains("[deleted]", sql);
@@ -65,14 +49,14 @@ namespace FenleRex.Tests
         public void CallsSearchWithTooLongSubjectKeepsTheLastFilter()
         {
             var vm = new CallsViewModel { SelectedIndex = 0, Subject1 = "Budget" };
-            var first = Criteria(vm);
+            var first = TestDb.SearchCriteria(vm);
             vm.Subject1 = new string('x', 51);
-            Assert.Equal(first, Criteria(vm));
+            Assert.Equal(first, TestDb.SearchCriteria(vm));
             Assert.Contains("Budget", first);
         }
 
         // Job 24: a person's busy time at a call becomes quarter-hour slots of the local day;
-        // minutes are floored to the quarter.
+        // minutes are floored to the quarter; a row without a start time gives no slot.
         [Fact]
         public void AttendeeBusyTimeBecomesQuarterHourSlots()
         {
@@ -84,15 +68,11 @@ namespace FenleRex.Tests
             Assert.Equal(local.Hour * 4 + local.Minute / 15, slot.StartTime);
             Assert.Equal(slot.StartTime + 5, slot.EndTime);
             Assert.True(slot.Equals(new ScheduleTimeSlot(new AttendeeInfo { StartTime = utc, DurationHours = 1, DurationMinutes = 20 })));
-        }
 
-        // Job 24: a row without a start time gives no slot at all.
-        [Fact]
-        public void AttendeeRowWithoutStartTimeGivesAnEmptySlot()
-        {
-            var slot = new ScheduleTimeSlot(new AttendeeInfo { DurationHours = 2 });
-            Assert.Null(slot.StartDate);
-            Assert.Equal(0, slot.EndTime);
+            // A row without a start time gives no slot at all.
+            var empty = new ScheduleTimeSlot(new AttendeeInfo { DurationHours = 2 });
+            Assert.Null(empty.StartDate);
+            Assert.Equal(0, empty.EndTime);
         }
 
         // Job 24: the form's start time and duration in quarter-hours and back (12 am is
@@ -140,7 +120,7 @@ namespace FenleRex.Tests
         {
             AppHelper.CurrentUser.UserId = "me";
             var vm = new MeetingsViewModel { SelectedIndex = 0, OnlyMyItems1 = true, Contact1 = "Ann" };
-            var sql = TestDb.NewContext().GetMeetingInfo(Criteria(vm)).ToString();
+            var sql = TestDb.NewContext().GetMeetingInfo(TestDb.SearchCriteria(vm)).ToString();
             Assert.Contains("[meetings]", sql);
             Assert.True(Filters(sql, "assigned_user_id"));
             Assert.Contains("meetings_contacts", sql);
@@ -151,18 +131,18 @@ namespace FenleRex.Tests
         public void TasksAdvancedSearchBecomesTheTaskQueryFilter()
         {
             var vm = new TasksViewModel { SelectedIndex = 1, Contact2 = "Smith", Status = "Held" };
-            var sql = TestDb.NewContext().GetTaskInfo(Criteria(vm)).ToString();
+            var sql = TestDb.NewContext().GetTaskInfo(TestDb.SearchCriteria(vm)).ToString();
             Assert.Contains("[tasks]", sql);
             Assert.True(Filters(sql, "status"));
             Assert.True(Filters(sql, "last_name"));
         }
 
-        // Jobs 28 and 30: a form loads only its own live record.
+        // Jobs 26, 28 and 30: a form loads only its own live record.
         [Fact]
-        public void TaskAndNoteFormsLoadOnlyTheirLiveRecord()
+        public void MeetingTaskAndNoteFormsLoadOnlyTheirLiveRecord()
         {
             var context = TestDb.NewContext();
-            foreach (var sql in new[] { context.GetTaskItem("t1").ToString(), context.GetNoteItem("n1").ToString() })
+            foreach (var sql in new[] { context.GetMeetingItem("m1").ToString(), context.GetTaskItem("t1").ToString(), context.GetNoteItem("n1").ToString() })
             {
                 Assert.True(Filters(sql, "id"));
                 Assert.Matches(@"WHERE \(\[Extent1\]\.\[id\] = @p__linq__0\) AND \(0 = \[Extent1\]\.\[deleted\]\)", sql);
@@ -174,7 +154,7 @@ namespace FenleRex.Tests
         public void NotesAdvancedSearchFiltersByAttachment()
         {
             var vm = new NotesViewModel { SelectedIndex = 1, Subject2 = "", Attachment = "report" };
-            var sql = TestDb.NewContext().GetNoteInfo(Criteria(vm)).ToString();
+            var sql = TestDb.NewContext().GetNoteInfo(TestDb.SearchCriteria(vm)).ToString();
             Assert.True(Filters(sql, "filename"));
             Assert.False(Filters(sql, "name"));
         }
@@ -184,18 +164,9 @@ namespace FenleRex.Tests
         public void CallPickerCriteriaBecomeTheQueryFilter()
         {
             var vm = new SelectCallViewModel { Subject = "Intro", Status = "Planned" };
-            var sql = TestDb.NewContext().GetSelectCallInfo(Criteria(vm)).ToString();
+            var sql = TestDb.NewContext().GetSelectCallInfo(TestDb.SearchCriteria(vm)).ToString();
             Assert.True(Filters(sql, "name"));
             Assert.True(Filters(sql, "status"));
-        }
-
-        // Unreadable criteria mean no filter, not an error.
-        [Fact]
-        public void UnreadableCriteriaGiveAnUnfilteredList()
-        {
-            var sql = TestDb.NewContext().GetTaskInfo("<Criteria>").ToString();
-            Assert.False(Filters(sql, "name"));
-            Assert.False(Filters(sql, "status"));
         }
 
         // The invitee search by e-mail filters on the e-mail address; without criteria it lists

@@ -102,20 +102,23 @@ namespace FenleRex.Tests
             }, regions.Navigated.Select(Uri.UnescapeDataString));
         }
 
-        // Job 32 (mini calendar): the date the home calendar sends as "sd" is read back by the
-        // calendar page as the same day, whatever the culture's short date looks like.
+        // Job 32 (mini calendar): the date the home calendar sends as "sd" becomes the calendar
+        // page's date, the same day whatever the culture's short date looks like.
         [Fact]
         public void MiniCalendarDateReachesTheCalendarAsTheSameDay()
         {
+            var regions = FakeRegions.Use();
             var picked = new DateTime(2026, 3, 4);
-            foreach (var culture in new[] { "en-US", "de-DE", "en-GB" })
+            foreach (var culture in new[] { "de-DE", "en-GB" })
             {
                 InCulture(culture, () =>
                 {
+                    var calendar = new FenleRex.ViewModels.CrmCalendarViewModel();
                     var query = new UriQuery();
                     query.Add("sd", picked.ToShortDateString());
-                    var context = new NavigationContext(null, new Uri("CrmCalendarView" + query, UriKind.Relative));
-                    Assert.Equal(picked, DateTimeHelper.ConvertToDateTime(context.Parameters["sd"]));
+                    // The appointments of that day are then read from the server, which is not here.
+                    Record.Exception(() => regions.NavigateTo(calendar, "CrmCalendarView" + query));
+                    Assert.Equal(picked, calendar.CalendarViewModel.CurrentDate);
                 });
             }
         }

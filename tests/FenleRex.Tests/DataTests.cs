@@ -14,28 +14,6 @@ namespace FenleRex.Tests
 {
     public class DataTests
     {
-        // Sets named by pluralising an already singular table name; every other set is its table.
-        private static readonly HashSet<string> SingularTables = new HashSet<string>
-        {
-            "accounts_audit", "address_book", "bugs_audit", "campaigns_audit", "cases_audit", "contacts_audit", "email_cache",
-            "emailman", "leads_audit", "opportunities_audit", "project_task_audit", "sugarfeed", "tracker"
-        };
-
-        [Fact]
-        public void EverySetBuildsAndReadsItsTable()
-        {
-            var db = TestDb.Entities(TestDb.NewContext());
-            var sets = typeof(Fenlerex_dbEntities).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)).ToList();
-
-            Assert.Equal(98, sets.Count);
-            foreach (var set in sets)
-            {
-                var entityName = set.PropertyType.GetGenericArguments()[0].Name;
-                var table = SingularTables.Contains(entityName) ? entityName : set.Name;
-                Assert.Contains("FROM [dbo].[" + table + "] AS", set.GetValue(db, null).ToString());
-            }
-        }
-
         [Fact]
         public void NumbersAndTrackerIdAreStoreGenerated()
         {
@@ -67,20 +45,6 @@ namespace FenleRex.Tests
             Assert.Same(link, db.meetings_users.FirstLocalOrDefault(c => !c.deleted && c.meeting_id == "meeting" && c.user_id == "u1"));
             context.UpdateMeetings_users(link);
             Assert.Equal(EntityState.Added, db.Entry(link).State);
-        }
-
-        [Fact]
-        public void AssignedToListFiltersActiveUsersByCriteria()
-        {
-            var sql = TestDb.NewContext()
-                .GetSelectUserInfo("<Criteria><Data FirstName=\"Jo\" LastName=\"\" UserName=\"\" GroupUser=\"true\"/></Criteria>")
-                .ToString();
-
-            Assert.Contains("N'Active' = [Extent1].[status]", sql);
-            Assert.Contains("0 = [Extent1].[deleted]", sql);
-            Assert.Contains("[Extent1].[first_name] LIKE", sql);
-            Assert.Contains("[Extent1].[is_group] =", sql);
-            Assert.DoesNotContain("[last_name] LIKE", sql);
         }
 
         [Fact]

@@ -1,6 +1,4 @@
 using System.Linq;
-using System.Windows.Data;
-using System.Windows.Input;
 using FenleRex.Helpers;
 using FenleRex.ViewModels;
 using Xunit;
@@ -13,21 +11,12 @@ namespace FenleRex.Tests
     /// </summary>
     public class SalesTests
     {
-        /// <summary>
-        /// Runs a view model's search and returns the criteria it handed to its paging source. The
-        /// load that follows needs a database server, which this machine has not.
-        /// </summary>
-        private static string Search(ICommand search, object data)
-        {
-            Record.Exception(() => search.Execute(null));
-            return (string)((PagedCollectionView)data).QueryParameters.Single(p => p.ParameterName == "searchCriteria").Value;
-        }
-
         [Fact]
         public void AccountsAdvancedSearchFiltersOnlyTheFieldsGiven()
         {
             var vm = new AccountsViewModel { SelectedIndex = 1, AccountName2 = "Acme", City = "Paris", AnyEmail = "sales@", AccountType = "Customer" };
-            string sql = TestDb.NewContext().GetAccountInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+            var query = TestDb.NewContext().GetAccountInfo(TestDb.SearchCriteria(vm));
+            string sql = query.ToString();
 
             Assert.Contains("[name] LIKE", sql);
             Assert.Contains("[billing_address_city] LIKE", sql);
@@ -38,7 +27,7 @@ namespace FenleRex.Tests
             Assert.DoesNotContain("[industry] =", sql);
             Assert.DoesNotContain("[assigned_user_id] =", sql);
             // Each filter sends its own value.
-            var values = TestDb.ParameterValues(TestDb.NewContext().GetAccountInfo(Search(vm.SearchCommand, vm.Data)));
+            var values = TestDb.ParameterValues(query);
             Assert.Contains("Acme%", values);
             Assert.Contains("Paris%", values);
             Assert.Contains("Customer", values);
@@ -56,7 +45,7 @@ namespace FenleRex.Tests
         public void ContactsSearchByAccountNameGoesThroughTheLiveAccountLink()
         {
             var vm = new ContactsViewModel { SelectedIndex = 0, AccountName1 = "Acme" };
-            string sc = Search(vm.SearchCommand, vm.Data);
+            string sc = TestDb.SearchCriteria(vm);
             var ctx = TestDb.NewContext();
             string sql = ctx.GetContactInfo(sc).ToString();
 
@@ -79,7 +68,7 @@ namespace FenleRex.Tests
         public void LeadsQuickSearchFiltersNameAndLeadSource()
         {
             var vm = new LeadsViewModel { SelectedIndex = 0, FirstName1 = "Ann", LeadSource1 = "Cold Call" };
-            string sql = TestDb.NewContext().GetLeadInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+            string sql = TestDb.NewContext().GetLeadInfo(TestDb.SearchCriteria(vm)).ToString();
 
             Assert.Contains("[first_name] LIKE", sql);
             Assert.Contains("[lead_source] =", sql);
@@ -90,11 +79,11 @@ namespace FenleRex.Tests
         public void OpportunitiesSearchRefusesAnAmountThatIsNoNumber()
         {
             var vm = new OpportunitiesViewModel { SelectedIndex = 1, Amount = "lots" };
-            Assert.Equal("", Search(vm.SearchCommand, vm.Data));
+            Assert.Equal("", TestDb.SearchCriteria(vm));
             Assert.True(vm.HasErrors);
 
             vm.Amount = "1000";
-            string sql = TestDb.NewContext().GetOpportunityInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+            string sql = TestDb.NewContext().GetOpportunityInfo(TestDb.SearchCriteria(vm)).ToString();
             Assert.Contains("[amount] =", sql);
             Assert.Contains("[accounts_opportunities]", sql);
         }
@@ -103,7 +92,7 @@ namespace FenleRex.Tests
         public void OpportunitiesCloseDateSearchesThatDay()
         {
             var vm = new OpportunitiesViewModel { SelectedIndex = 1, CloseDate = new System.DateTime(2026, 12, 14).ToShortDateString() };
-            string sql = TestDb.NewContext().GetOpportunityInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+            string sql = TestDb.NewContext().GetOpportunityInfo(TestDb.SearchCriteria(vm)).ToString();
 
             Assert.Contains("[date_closed] >=", sql);
             Assert.Contains("[date_closed] <", sql);
@@ -113,7 +102,7 @@ namespace FenleRex.Tests
         public void CampaignsNoneChoiceIsNoFilter()
         {
             var vm = new CampaignsViewModel { SelectedIndex = 1, CampaignName2 = "Spring", Status = "---None---", CampaignType = "Email" };
-            string sql = TestDb.NewContext().GetCampaignInfo(Search(vm.SearchCommand, vm.Data)).ToString();
+            string sql = TestDb.NewContext().GetCampaignInfo(TestDb.SearchCriteria(vm)).ToString();
 
             Assert.Contains("[name] LIKE", sql);
             Assert.Contains("[campaign_type] =", sql);
@@ -138,22 +127,27 @@ namespace FenleRex.Tests
             var ctx = TestDb.NewContext();
 
             var account = new SelectAccountViewModel { City = "Paris" };
-            Assert.Contains("[shipping_address_city] LIKE", ctx.GetAccountInfo(Search(account.SearchCommand, account.Data)).ToString());
+            Assert.Contains("[shipping_address_city] LIKE", ctx.GetAccountInfo(TestDb.SearchCriteria(account)).ToString());
 
-            var user = new SelectUserViewModel { GroupUser = true };
-            Assert.Contains("[is_group] =", ctx.GetSelectUserInfo(Search(user.SearchCommand, user.Data)).ToString());
+            var user = new SelectUserViewModel { FirstName = "Jo", GroupUser = true };
+            string users = ctx.GetSelectUserInfo(TestDb.SearchCriteria(user)).ToString();
+            Assert.Contains("[is_group] =", users);
+            Assert.Contains("N'Active' = [Extent1].[status]", users);
+            Assert.Contains("0 = [Extent1].[deleted]", users);
+            Assert.Contains("[Extent1].[first_name] LIKE", users);
+            Assert.DoesNotContain("[last_name] LIKE", users);
 
             var lead = new SelectLeadViewModel { Status = "New" };
-            Assert.Contains("[status] =", ctx.GetSelectLeadInfo(Search(lead.SearchCommand, lead.Data)).ToString());
+            Assert.Contains("[status] =", ctx.GetSelectLeadInfo(TestDb.SearchCriteria(lead)).ToString());
 
             var opportunity = new SelectOpportunityViewModel { SalesStage = "Prospecting" };
-            Assert.Contains("[sales_stage] =", ctx.GetSelectOpportunityInfo(Search(opportunity.SearchCommand, opportunity.Data)).ToString());
+            Assert.Contains("[sales_stage] =", ctx.GetSelectOpportunityInfo(TestDb.SearchCriteria(opportunity)).ToString());
 
             var contact = new SelectContactViewModel { LastName = "Smith" };
-            Assert.Contains("[last_name] LIKE", ctx.GetContactInfo(Search(contact.SearchCommand, contact.Data)).ToString());
+            Assert.Contains("[last_name] LIKE", ctx.GetContactInfo(TestDb.SearchCriteria(contact)).ToString());
 
             var campaign = new SelectCampaignViewModel { CampaignType = "Email" };
-            Assert.Contains("[campaign_type] =", ctx.GetCampaignInfo(Search(campaign.SearchCommand, campaign.Data)).ToString());
+            Assert.Contains("[campaign_type] =", ctx.GetCampaignInfo(TestDb.SearchCriteria(campaign)).ToString());
         }
     }
 }

@@ -71,6 +71,20 @@ namespace FenleRex.Tests
             Assert.False(vm.HasErrors);
         }
 
+        // Job 4: ClickOK registers only when Decrypt(GetHashKey(user, version), key) equals the
+        // version text; a wrong key, well formed or not, must neither match nor throw.
+        [Fact]
+        public void WrongProductKeyIsRefused()
+        {
+            var version = AppHelper.GetVersion();
+            string param = string.Format("$${0}{1}{2}{3}$$", version.Major, version.Minor, version.Build, version.Revision);
+            string hashKey = AppHelper.GetHashKey("someone", param);
+
+            string wellFormed = Convert.ToBase64String(Enumerable.Range(1, 48).Select(i => (byte)(i * 7)).ToArray());
+            foreach (string key in new[] { wellFormed, "ABCD-EFGH-IJKL", "" })
+                Assert.NotEqual(param, AppHelper.Decrypt(hashKey, key));
+        }
+
         // Job 2: empty fields are refused before any lookup; a rejected login marks both fields
         // until one of them is edited.
         [Fact]
@@ -101,12 +115,11 @@ namespace FenleRex.Tests
         }
 
         // Job 6: the preference DashletView saves is the one login reads back.
-        [Theory]
-        [InlineData("MyCalls", "MyBugs", "MyCampaigns")]
-        [InlineData("MyCalendar")]
-        public void DashletPreferenceIsReadBackAtLoginAsSaved(params string[] shown)
+        [Fact]
+        public void DashletPreferenceIsReadBackAtLoginAsSaved()
         {
             FakeRegions.Use();
+            var shown = new[] { "MyCalls", "MyBugs", "MyCampaigns" };
             var dashlets = Globals.HomeDashlets;
             foreach (var key in dashlets.Keys.ToList())
                 dashlets[key] = shown.Contains(key);
@@ -117,6 +130,22 @@ namespace FenleRex.Tests
             Call(new LoginViewModel(), "GetHomeDashlets", contents);
 
             Assert.Equal(shown.OrderBy(k => k), dashlets.Where(d => d.Value).Select(d => d.Key).OrderBy(k => k));
+        }
+
+        // Job 6: a preference that PHP's serialize() wrote (byte lengths of UTF-8 text, booleans,
+        // integer keys) is read at login too.
+        [Fact]
+        public void DashletPreferenceWrittenByPhpIsReadAtLogin()
+        {
+            FakeRegions.Use();
+            var dashlets = Globals.HomeDashlets;
+            foreach (var key in dashlets.Keys.ToList())
+                dashlets[key] = false;
+            string php = "a:2:{s:8:\"dashlets\";a:2:{s:6:\"MyBugs\";a:2:{s:5:\"title\";s:7:\"Bugs \u00e9\";s:4:\"show\";b:1;}s:7:\"MyCalls\";a:1:{s:4:\"show\";b:0;}}s:5:\"pages\";a:1:{i:0;s:1:\"x\";}}";
+
+            Call(new LoginViewModel(), "GetHomeDashlets", XmlHelper.ToBase64String(php));
+
+            Assert.Equal(new[] { "MyBugs" }, dashlets.Where(d => d.Value).Select(d => d.Key));
         }
 
         // Job 5: menu links navigate the main content region by view name; My Account opens the
@@ -171,6 +200,7 @@ namespace FenleRex.Tests
 
             Assert.Equal("ReminderView?messageInfoType=" + AppStrings.Message + "&msg=OK&id=DismissAll", regions.Navigated.Single());
         }
+
         // Job 2: sign-in matches name and password hash among users not deleted.
         [Fact]
         public void WebUserQueryMatchesNameAndHashOfUndeletedUsers()

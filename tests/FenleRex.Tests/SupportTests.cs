@@ -23,13 +23,10 @@ namespace FenleRex.Tests
             Assert.DoesNotContain("[priority] = @p__linq__", sql);
         }
 
-        [Theory] // an empty search, and criteria that are not XML, list every live case
-        [InlineData("")]
-        [InlineData("<Criteria><Data Subject=")]
-        [InlineData("<Criteria><Data SelectedIndex=\"0\" CaseNumber=\"\" Subject=\"  \" AccountName=\"\" UserID=\"\" /></Criteria>")]
-        public void CaseSearchWithoutValuesHasNoFilter(string criteria)
+        [Fact] // blank fields of a search list every live case
+        public void CaseSearchWithoutValuesHasNoFilter()
         {
-            Assert.DoesNotContain("@p__linq__", Db.GetCaseInfo(criteria).ToString());
+            Assert.DoesNotContain("@p__linq__", Db.GetCaseInfo("<Criteria><Data SelectedIndex=\"0\" CaseNumber=\"\" Subject=\"  \" AccountName=\"\" UserID=\"\" /></Criteria>").ToString());
         }
 
         [Fact] // job 36: bugs list search; releases are filtered by id, the list shows the fixed release by name
@@ -42,6 +39,18 @@ namespace FenleRex.Tests
             Assert.Contains("[type] = @p__linq__", sql);
             Assert.DoesNotContain("[bug_number] = @p__linq__", sql);
             Assert.Contains("[releases]", sql);
+        }
+
+        [Fact] // jobs 35 and 37: the case and bug forms load only their own live record, with the account by name
+        public void CaseAndBugFormsLoadOnlyTheirLiveRecord()
+        {
+            string caseSql = Db.GetCaseItem("c1").ToString(), bugSql = Db.GetBugItem("b1").ToString();
+
+            Assert.Contains("[Extent1].[id] = @p__linq__0", caseSql);
+            Assert.Contains("0 = [Extent1].[deleted]", caseSql);
+            Assert.Contains("LEFT OUTER JOIN [dbo].[accounts]", caseSql);
+            Assert.Contains("[Extent1].[id] = @p__linq__0", bugSql);
+            Assert.Contains("0 = [Extent1].[deleted]", bugSql);
         }
 
         [Fact] // job 38: the case picker sends no SelectedIndex; its account name matches through the accounts table

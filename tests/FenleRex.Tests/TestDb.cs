@@ -6,8 +6,11 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.SqlServer;
 using System.Reflection;
+using System.Windows.Data;
+using System.Windows.Input;
 using FenleRex.Context;
 using FenleRex.Web.Models;
+using Xunit;
 
 namespace FenleRex.Tests
 {
@@ -34,6 +37,18 @@ namespace FenleRex.Tests
             var objectQuery = (ObjectQuery)internalQuery.GetType().GetProperty("ObjectQuery", Any).GetValue(internalQuery, null);
             objectQuery.ToTraceString();
             return objectQuery.Parameters.Select(p => p.Value).ToList();
+        }
+
+        /// <summary>
+        /// Runs a list or picker view model's Search command and returns the criteria it handed to
+        /// its paged view (Data). The load that follows needs a database server and fails here.
+        /// </summary>
+        public static string SearchCriteria(object viewModel)
+        {
+            var type = viewModel.GetType();
+            var data = (PagedCollectionView)type.GetProperty("Data").GetValue(viewModel, null);
+            Record.Exception(() => ((ICommand)type.GetProperty("SearchCommand").GetValue(viewModel, null)).Execute(null));
+            return (string)data.QueryParameters.Single(p => p.ParameterName == "searchCriteria").Value;
         }
 
         /// <summary>
