@@ -36,15 +36,18 @@ namespace FenleRex.Tests
             Assert.Contains("[department] LIKE @p__linq__", sql);
         }
 
-        [Fact] // jobs 45-48: the currency and release lists read live rows in their order; a release form loads its own live row
-        public void CurrencyAndReleaseListsAndReleaseFormReadLiveRows()
+        [Fact] // jobs 45-48: the currency and release lists read live rows in their order; each form loads its own live row
+        public void CurrencyAndReleaseListsAndFormsReadLiveRows()
         {
             string currencies = Db.GetCurrencyInfo().ToString(), releases = Db.GetReleaseInfo().ToString(), release = Db.GetReleaseItem("r1").ToString();
+            string currency = Db.GetCurrencyItem("c1").ToString();
 
             Assert.Contains("0 = [Extent1].[deleted]", currencies);
             Assert.Contains("ORDER BY [Project1].[name] ASC", currencies);
             Assert.Contains("ORDER BY [Project1].[list_order] ASC", releases);
             Assert.Contains("[Extent1].[id] = @p__linq__0", release);
+            Assert.Contains("[Extent1].[id] = @p__linq__0", currency);
+            Assert.Contains("0 = [Extent1].[deleted]", currency);
         }
 
         [Fact] // job 44: the new password typed twice differently, or an empty old password, is refused before any database call

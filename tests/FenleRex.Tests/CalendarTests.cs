@@ -21,14 +21,6 @@ namespace FenleRex.Tests
     [Collection("Session")]
     public class CalendarTests
     {
-        static void InCulture(string name, Action action)
-        {
-            var saved = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
-            try { action(); }
-            finally { Thread.CurrentThread.CurrentCulture = saved; }
-        }
-
         // Job 31 (calendar views): a day has 96 quarter-hour rows; a work week runs Monday to
         // Friday, a full week from the culture's first day; a month shows six weeks from the week
         // of its first day; the header steps by a day, a week or a month.
@@ -111,7 +103,7 @@ namespace FenleRex.Tests
             var picked = new DateTime(2026, 3, 4);
             foreach (var culture in new[] { "de-DE", "en-GB" })
             {
-                InCulture(culture, () =>
+                TestDb.InCulture(new CultureInfo(culture), () =>
                 {
                     var calendar = new FenleRex.ViewModels.CrmCalendarViewModel();
                     var query = new UriQuery();

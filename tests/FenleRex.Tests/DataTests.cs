@@ -71,19 +71,10 @@ namespace FenleRex.Tests
         [Fact]
         public void SqlDateStringIsTheSameUnderAnyCulture()
         {
-            var saved = System.Threading.Thread.CurrentThread.CurrentCulture;
             var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
             culture.DateTimeFormat.TimeSeparator = ".";
-            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
-            try
-            {
-                System.DateTime? date = new System.DateTime(2024, 5, 1, 10, 30, 15, 250);
-                Assert.Equal("2024-05-01 10:30:15.250", FenleRex.Helpers.DateTimeHelper.ConvertToSqlDateTimeString(date));
-            }
-            finally
-            {
-                System.Threading.Thread.CurrentThread.CurrentCulture = saved;
-            }
+            System.DateTime? date = new System.DateTime(2024, 5, 1, 10, 30, 15, 250);
+            TestDb.InCulture(culture, () => Assert.Equal("2024-05-01 10:30:15.250", FenleRex.Helpers.DateTimeHelper.ConvertToSqlDateTimeString(date)));
         }
 
         [Fact]

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using System.Data.Common;
 using System.Data.Entity.Core.Objects;
 using System.Linq;
@@ -18,7 +21,8 @@ namespace FenleRex.Tests
     /// Test helper: a CrmDomainContext whose EF6 model is built for SQL Server without a server.
     /// App.config names TestDbConfiguration as EF's configuration, which gives the provider
     /// manifest token "2008" instead of asking the server, so the connection string in App.config
-    /// is never opened. A query's SQL text is then its ToString().
+    /// is never opened. A query's SQL text is then its ToString(). Also the tests' other shared
+    /// helpers: the criteria a list's search hands on, and a run under another culture.
     /// </summary>
     public static class TestDb
     {
@@ -49,6 +53,17 @@ namespace FenleRex.Tests
             var data = (PagedCollectionView)type.GetProperty("Data").GetValue(viewModel, null);
             Record.Exception(() => ((ICommand)type.GetProperty("SearchCommand").GetValue(viewModel, null)).Execute(null));
             return (string)data.QueryParameters.Single(p => p.ParameterName == "searchCriteria").Value;
+        }
+
+        /// <summary>
+        /// Runs the action with the thread's culture set to the one given.
+        /// </summary>
+        public static void InCulture(CultureInfo culture, Action action)
+        {
+            var saved = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = culture;
+            try { action(); }
+            finally { Thread.CurrentThread.CurrentCulture = saved; }
         }
 
         /// <summary>
