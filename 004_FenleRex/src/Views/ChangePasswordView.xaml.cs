@@ -3,7 +3,8 @@ using System.ComponentModel.Composition;
 
 namespace FenleRex.Views
 {
-    [Export("ChangePasswordView"), PartCreationPolicy(CreationPolicy.NonShared)]
+    [Export("ChangePasswordView")]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class ChangePasswordView : AnimatedControl
     {
         /// <summary>
