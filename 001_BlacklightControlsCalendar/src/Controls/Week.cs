@@ -46,6 +46,8 @@ namespace Blacklight.Controls.Calendar.Controls
             ugDaysOfWeek = (UniformGrid)GetTemplateChild("ugDaysOfWeek");
             ugDays = (UniformGrid)GetTemplateChild("ugDays");
             svContent = (ScrollViewer)GetTemplateChild("svContent");
+            // Each day column's own ScrollViewer would take the wheel, so the week scrolls here first.
+            svContent.PreviewMouseWheel += (sender, e) => { svContent.ScrollToVerticalOffset(svContent.VerticalOffset - e.Delta); e.Handled = true; };
 
             PopulateContent();
         }
