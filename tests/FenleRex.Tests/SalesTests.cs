@@ -121,6 +121,17 @@ namespace FenleRex.Tests
             Assert.False(Globals.IsEmailInvalid(""));
         }
 
+        // The opportunity form restates its amount in US dollars ("-99") and between currencies
+        // with this rule (its view model holds WPF types): a rate multiplies into the base currency.
+        [Fact]
+        public void OpportunityAmountIsRestatedThroughTheConversionRates()
+        {
+            var currencies = new[] { Globals.DefaultCurrency, new CurrencyData { Id = "eur", ConversionRate = 0.9 }, new CurrencyData { Id = "gbp", ConversionRate = 1.2 } };
+            Assert.Equal("90", AppHelper.ConvertCurrency("eur", "-99", "100", currencies));
+            Assert.Equal("100", AppHelper.ConvertCurrency("-99", "eur", "90", currencies));
+            Assert.Equal("75", AppHelper.ConvertCurrency("eur", "gbp", "100", currencies));
+        }
+
         [Fact]
         public void PickersSearchTheirOwnQueries()
         {

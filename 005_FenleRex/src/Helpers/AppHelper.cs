@@ -199,9 +199,10 @@ namespace FenleRex.Helpers
         }
 
         /// <summary>
-        /// An amount in currency fromId restated in currency toId. Conversion rates are per unit
-        /// of the base currency ("-99", rate 1). An amount that is not a number comes back as it
-        /// stands; a currency not in the list counts as the base currency.
+        /// An amount in currency fromId restated in currency toId. A conversion rate multiplies an
+        /// amount into the base currency ("-99", rate 1): amount x rate(from) / rate(to). An amount
+        /// that is not a number comes back as it stands; a currency not in the list counts as the
+        /// base currency.
         /// </summary>
         public static string ConvertCurrency(string fromId, string toId, string amount, IEnumerable<CurrencyData> currencies)
         {
@@ -209,7 +210,7 @@ namespace FenleRex.Helpers
             if (!value.HasValue)
                 return amount;
 
-            double result = value.Value / GetRate(fromId, currencies) * GetRate(toId, currencies);
+            double result = value.Value * GetRate(fromId, currencies) / GetRate(toId, currencies);
             return Math.Round(result, 2).ToString();
         }
 
