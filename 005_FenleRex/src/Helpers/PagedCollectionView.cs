@@ -79,21 +79,9 @@ namespace System.Windows.Data
             }
         }
 
-        /// <summary>Zero-based index of the page shown.</summary>
-        public int PageIndex
-        {
-            get { return pageIndex; }
-        }
-
         public int PageCount
         {
             get { return pageSize == 0 ? (totalItemCount > 0 ? 1 : 0) : (totalItemCount + pageSize - 1) / pageSize; }
-        }
-
-        /// <summary>Rows on the page shown.</summary>
-        public int ItemCount
-        {
-            get { return page.Count; }
         }
 
         /// <summary>Rows the query gave in all.</summary>
@@ -282,7 +270,7 @@ namespace System.Windows.Data
             var collectionChanged = CollectionChanged;
             if (collectionChanged != null)
                 collectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-            foreach (string name in new[] { "PageIndex", "PageCount", "ItemCount", "TotalItemCount", "CanMoveToPreviousPage", "CanMoveToNextPage" })
+            foreach (string name in new[] { "PageCount", "TotalItemCount", "CanMoveToPreviousPage", "CanMoveToNextPage" })
                 OnPropertyChanged(name);
             foreach (PageCommand command in new[] { FirstPageCommand, PreviousPageCommand, NextPageCommand, LastPageCommand })
                 command.RaiseCanExecuteChanged();
