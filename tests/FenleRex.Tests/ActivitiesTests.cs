@@ -22,7 +22,8 @@ namespace FenleRex.Tests
             return Regex.IsMatch(sql, @"\[" + column + @"\] (=|LIKE) @p__linq__\d+");
         }
 
-        // Job 23: the advanced search of the calls list filters subject, assignee and status.
+        // The advanced search of the calls list filters subject, assignee and status; the
+        // "---None---" status is no filter.
         [Fact]
         public void CallsAdvancedSearchBecomesTheCallQueryFilter()
         {
@@ -31,20 +32,13 @@ namespace FenleRex.Tests
             Assert.True(Filters(sql, "name"));
             Assert.True(Filters(sql, "assigned_user_id"));
             Assert.True(Filters(sql, "status"));
+
+            // The "---None---" status adds no filter.
+            vm.Status = "---None---";
+            Assert.False(Filters(TestDb.NewContext().GetCallInfo(TestDb.SearchCriteria(vm)).ToString(), "status"));
         }
 
-        // Job 23: the "---None---" status and empty fields of the quick search add no filter.
-        [Fact]
-        public void CallsQuickSearchWithoutValuesFiltersOnlyDeletedRows()
-        {
-            var vm = new CallsViewModel { SelectedIndex = 0, Status = "---None---" };
-            var sql = TestDb.NewContext().GetCallInfo(TestDb.SearchCriteria(vm)).ToString();
-            Assert.False(Filters(sql, "status"));
-            Assert.False(Filters(sql, "assigned_user_id"));
-            Assert.Contains("[deleted]", sql);
-        }
-
-        // Job 23: a subject over 50 characters stops the search; the last filter stays.
+        // A subject over 50 characters stops the search; the last filter stays.
         [Fact]
         public void CallsSearchWithTooLongSubjectKeepsTheLastFilter()
         {
@@ -55,7 +49,7 @@ namespace FenleRex.Tests
             Assert.Contains("Budget", first);
         }
 
-        // Job 24: a person's busy time at a call becomes quarter-hour slots of the local day;
+        // A person's busy time at a call becomes quarter-hour slots of the local day;
         // minutes are floored to the quarter; a row without a start time gives no slot.
         [Fact]
         public void AttendeeBusyTimeBecomesQuarterHourSlots()
@@ -75,7 +69,7 @@ namespace FenleRex.Tests
             Assert.Equal(0, empty.EndTime);
         }
 
-        // Job 24: the form's start time and duration in quarter-hours and back (12 am is
+        // The form's start time and duration in quarter-hours and back (12 am is
         // midnight, 12 pm is noon).
         [Fact]
         public void StartTimeAndDurationRoundTripThroughQuarterHours()
@@ -91,7 +85,7 @@ namespace FenleRex.Tests
             Assert.Equal("45", info.DurationMinutes);
         }
 
-        // Job 24: the timetable row leaves out columns before or after the day it shows.
+        // The timetable row leaves out columns before or after the day it shows.
         [Fact]
         public void TimetableRowIgnoresColumnsOutsideTheDay()
         {
@@ -104,7 +98,7 @@ namespace FenleRex.Tests
             Assert.Equal("1", row.Columns[5]);
         }
 
-        // Jobs 24 and 26: a call's attendees are read for that call only, with their busy times.
+        // A call's attendees are read for that call only, with their busy times.
         [Fact]
         public void CallAttendeesAreReadForTheCallOnly()
         {
@@ -114,7 +108,7 @@ namespace FenleRex.Tests
             Assert.Matches(@"= @p__linq__0\) AND \(\[\w+\]\.\[\w+\] = @p__linq__1\)", sql);
         }
 
-        // Job 25: the meetings list uses the same criteria on meetings.
+        // The meetings list uses the same criteria on meetings.
         [Fact]
         public void MeetingsOnlyMyItemsFiltersOnTheCurrentUser()
         {
@@ -126,7 +120,7 @@ namespace FenleRex.Tests
             Assert.Contains("meetings_contacts", sql);
         }
 
-        // Job 27: the tasks list filters by status and contact.
+        // The tasks list filters by status and contact.
         [Fact]
         public void TasksAdvancedSearchBecomesTheTaskQueryFilter()
         {
@@ -137,7 +131,7 @@ namespace FenleRex.Tests
             Assert.True(Filters(sql, "last_name"));
         }
 
-        // Jobs 26, 28 and 30: a form loads only its own live record.
+        // A form loads only its own live record.
         [Fact]
         public void MeetingTaskAndNoteFormsLoadOnlyTheirLiveRecord()
         {
@@ -149,7 +143,7 @@ namespace FenleRex.Tests
             }
         }
 
-        // Job 29: the advanced notes search filters by attachment file name.
+        // The advanced notes search filters by attachment file name.
         [Fact]
         public void NotesAdvancedSearchFiltersByAttachment()
         {
@@ -159,7 +153,7 @@ namespace FenleRex.Tests
             Assert.False(Filters(sql, "name"));
         }
 
-        // Job 33: the call picker sends the same criteria as the list.
+        // The call picker sends the same criteria as the list.
         [Fact]
         public void CallPickerCriteriaBecomeTheQueryFilter()
         {

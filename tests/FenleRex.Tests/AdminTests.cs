@@ -11,32 +11,31 @@ namespace FenleRex.Tests
     {
         static readonly CrmDomainContext Db = TestDb.NewContext();
 
-        [Fact] // job 40: users list search; IsAdmin ticked keeps administrators only, Status is the user status
+        [Fact] // users list search; IsAdmin ticked keeps administrators only, unticked does not narrow; Status is the user status
         public void UserSearchCriteriaBecomeTheFilter()
         {
-            string sql = Db.GetUserInfo("<Criteria><Data SelectedIndex=\"1\" FirstName=\"\" LastName=\"Lee\" Title=\"\" Department=\"\" UserName=\"\" Status=\"Active\" Address=\"\" City=\"\" State=\"\" PostalCode=\"\" Country=\"\" AnyPhone=\"\" AnyEmail=\"\" IsAdmin=\"true\" /></Criteria>").ToString();
+            var vm = new UsersViewModel { SelectedIndex = 1, LastName2 = "Lee", UserStatus2 = "Active", IsAdminValue = true };
+            string sql = Db.GetUserInfo(TestDb.SearchCriteria(vm)).ToString();
 
             Assert.Contains("[last_name] LIKE @p__linq__", sql);
             Assert.Contains("[status] = @p__linq__", sql);
             Assert.Contains("1 = [Extent1].[is_admin]", sql);
+
+            vm.IsAdminValue = false;
+            Assert.DoesNotContain("[is_admin])", Db.GetUserInfo(TestDb.SearchCriteria(vm)).ToString());
         }
 
-        [Fact] // an unticked IsAdmin box does not narrow the list
-        public void UnTickedIsAdminDoesNotFilter()
-        {
-            Assert.DoesNotContain("[is_admin])", Db.GetUserInfo("<Criteria><Data SelectedIndex=\"1\" IsAdmin=\"false\" /></Criteria>").ToString());
-        }
-
-        [Fact] // job 42: employees list search; Status is the employee status
+        [Fact] // employees list search; Status is the employee status
         public void EmployeeStatusFiltersEmployeeStatus()
         {
-            string sql = Db.GetEmployeeInfo("<Criteria><Data SelectedIndex=\"0\" FirstName=\"\" LastName=\"\" Department=\"Sales\" Status=\"Active\" /></Criteria>").ToString();
+            var vm = new EmployeesViewModel { SelectedIndex = 0, Department1 = "Sales", EmployeeStatus1 = "Active" };
+            string sql = Db.GetEmployeeInfo(TestDb.SearchCriteria(vm)).ToString();
 
             Assert.Contains("[employee_status] = @p__linq__", sql);
             Assert.Contains("[department] LIKE @p__linq__", sql);
         }
 
-        [Fact] // jobs 45-48: the currency and release lists read live rows in their order; each form loads its own live row
+        [Fact] // the currency and release lists read live rows in their order; each form loads its own live row
         public void CurrencyAndReleaseListsAndFormsReadLiveRows()
         {
             string currencies = Db.GetCurrencyInfo().ToString(), releases = Db.GetReleaseInfo().ToString(), release = Db.GetReleaseItem("r1").ToString();
@@ -50,7 +49,7 @@ namespace FenleRex.Tests
             Assert.Contains("0 = [Extent1].[deleted]", currency);
         }
 
-        [Fact] // job 44: the new password typed twice differently, or an empty old password, is refused before any database call
+        [Fact] // the new password typed twice differently, or an empty old password, is refused before any database call
         public void ChangePasswordRefusesUnequalNewPasswordsAndAnEmptyOldOne()
         {
             var vm = new ChangePasswordViewModel { OldPassword = "old", NewPassword = "new1", ConfirmPassword = "new2" };
@@ -69,7 +68,7 @@ namespace FenleRex.Tests
             Assert.Equal(string.Empty, vm["ConfirmPassword"]);
         }
 
-        [Fact] // job 44: the old password must match the stored hash; a wrong one changes nothing
+        [Fact] // the old password must match the stored hash; a wrong one changes nothing
         public void ChangePasswordChecksTheStoredHash()
         {
             var db = TestDb.NewContext();
@@ -82,7 +81,7 @@ namespace FenleRex.Tests
             Assert.Equal("new-hash", stored.user_hash);
         }
 
-        [Fact] // job 44: leaving goes back to the calling form with a message type, so that form keeps its fields
+        [Fact] // leaving goes back to the calling form with a message type, so that form keeps its fields
         public void ChangePasswordReturnsToItsCaller()
         {
             var regions = FakeRegions.Use();
@@ -94,7 +93,7 @@ namespace FenleRex.Tests
             Assert.Equal("EmployeeView?messageInfoType=ChangePasswordView", regions.Navigated[0]);
         }
 
-        [Fact] // job 49: system settings links to tracker settings in the same panel
+        [Fact] // system settings links to tracker settings in the same panel
         public void SystemSettingsOpensTrackerSettings()
         {
             var regions = FakeRegions.Use();
@@ -106,7 +105,7 @@ namespace FenleRex.Tests
             Assert.Equal("TrackerSettingsView", regions.Navigated[0]);
         }
 
-        [Theory] // job 50: prune days must be a whole number from 1 to 180
+        [Theory] // prune days must be a whole number from 1 to 180
         [InlineData("0", true)]
         [InlineData("180", false)]
         [InlineData("181", true)]

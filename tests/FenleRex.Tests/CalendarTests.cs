@@ -21,7 +21,7 @@ namespace FenleRex.Tests
     [Collection("Session")]
     public class CalendarTests
     {
-        // Job 31 (calendar views): a day has 96 quarter-hour rows; a work week runs Monday to
+        // Calendar views: a day has 96 quarter-hour rows; a work week runs Monday to
         // Friday, a full week from the culture's first day; a month shows six weeks from the week
         // of its first day; the header steps by a day, a week or a month.
         [Fact]
@@ -48,7 +48,7 @@ namespace FenleRex.Tests
             Assert.Equal(sunday.AddDays(1), CalendarDates.Move(CalendarMode.Day, sunday, 1));
         }
 
-        // Job 31: the day's appointments are placed from their start slot over the slots up to
+        // The day's appointments are placed from their start slot over the slots up to
         // their end; one that ends on a later day runs to midnight; each covers at least one slot,
         // and an hour label is as tall as the rows of that hour.
         [Fact]
@@ -73,7 +73,7 @@ namespace FenleRex.Tests
             Assert.Equal(24, timeSlots.HourLabels.Count);
         }
 
-        // Job 31 (add from the calendar): a new appointment opens AppointmentView at the slot's
+        // Add from the calendar: a new appointment opens AppointmentView at the slot's
         // time in UTC; an existing call opens the call form in edit mode, returning to the
         // calendar; an unknown kind opens nothing.
         [Fact]
@@ -94,7 +94,7 @@ namespace FenleRex.Tests
             }, regions.Navigated.Select(Uri.UnescapeDataString));
         }
 
-        // Job 32 (mini calendar): the date the home calendar sends as "sd" becomes the calendar
+        // Mini calendar: the date the home calendar sends as "sd" becomes the calendar
         // page's date, the same day whatever the culture's short date looks like.
         [Fact]
         public void MiniCalendarDateReachesTheCalendarAsTheSameDay()
@@ -115,18 +115,22 @@ namespace FenleRex.Tests
             }
         }
 
-        // Job 31: the calendar's query translates, and takes the user's calls and meetings
-        // (assigned or attended) and tasks that start in the range.
+        // The calendar's query translates, and takes the user's calls and meetings (assigned or
+        // attended) and the user's tasks that start in the range, start included and end not.
         [Fact]
         public void CalendarQueryTakesTheUsersCallsMeetingsAndTasksStartingInTheRange()
         {
-            var sql = TestDb.NewContext().GetCalendarInfo("u1", new DateTime(2026, 12, 1), new DateTime(2027, 1, 1)).ToString();
+            DateTime start = new DateTime(2026, 12, 1), end = new DateTime(2027, 1, 1);
+            var query = TestDb.NewContext().GetCalendarInfo("u1", start, end);
+            var sql = query.ToString();
 
             foreach (var table in new[] { "[calls]", "[meetings]", "[tasks]", "[calls_users]", "[meetings_users]" })
                 Assert.Contains(table, sql);
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(sql, @"\[date_start\] >= @p__linq__\d+").Count);
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(sql, @"\[date_start\] < @p__linq__\d+").Count);
-            Assert.Contains("[assigned_user_id] = @p__linq__", sql);
+            // Calls and meetings: start, end, then the user as assignee and as attendee; tasks:
+            // the user as assignee, then start and end.
+            Assert.Equal(new object[] { start, end, "u1", "u1", start, end, "u1", "u1", "u1", start, end }, TestDb.ParameterValues(query));
         }
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 namespace FenleRex.Tests
 {
     /// <summary>
-    /// Sales screens (jobs 12-22): the criteria a list or picker view model builds, read back as
+    /// Sales screens: the criteria a list or picker view model builds, read back as
     /// the WHERE of the query its paging source calls by name (SQL text from EF6, no server).
     /// </summary>
     public class SalesTests

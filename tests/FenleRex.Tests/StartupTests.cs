@@ -28,7 +28,7 @@ namespace FenleRex.Tests
         }
 
 
-        // Job 3 (trial): days left are 30 less the days since the stored install date, never below 0.
+        // Trial: days left are 30 less the days since the stored install date, never below 0.
         [Fact]
         public void TrialCounterCountsDownFromInstallDateAndStopsAtZero()
         {
@@ -41,7 +41,7 @@ namespace FenleRex.Tests
             Assert.Equal(0, TrackerHelper.Counter);
         }
 
-        // Job 1 (start-up): the "default" config row registers only this version.
+        // Start-up: the "default" config row registers only this version.
         [Fact]
         public void RegistrationRowCountsOnlyForTheRunningVersion()
         {
@@ -53,7 +53,7 @@ namespace FenleRex.Tests
             Assert.False((bool)Call(typeof(TrackerHelper), "GetRegister", other));
         }
 
-        // Job 4: the form refuses empty fields before any key check (ClickOK itself shows a
+        // The form refuses empty fields before any key check (ClickOK itself shows a
         // MessageBox, so it does not load under Mono).
         [Fact]
         public void RegistrationRefusesEmptyFields()
@@ -71,7 +71,7 @@ namespace FenleRex.Tests
             Assert.False(vm.HasErrors);
         }
 
-        // Job 4: ClickOK registers only when Decrypt(GetHashKey(user, version), key) equals the
+        // ClickOK registers only when Decrypt(GetHashKey(user, version), key) equals the
         // version text; a wrong key, well formed or not, must neither match nor throw.
         [Fact]
         public void WrongProductKeyIsRefused()
@@ -85,7 +85,7 @@ namespace FenleRex.Tests
                 Assert.NotEqual(param, AppHelper.Decrypt(hashKey, key));
         }
 
-        // Job 2: empty fields are refused before any lookup; a rejected login marks both fields
+        // Empty fields are refused before any lookup; a rejected login marks both fields
         // until one of them is edited.
         [Fact]
         public void LoginRefusesEmptyFieldsAndShowsBadCredentialsUntilEdited()
@@ -114,7 +114,7 @@ namespace FenleRex.Tests
             Assert.False(vm.HasErrors);
         }
 
-        // Job 6: the preference DashletView saves is the one login reads back.
+        // The preference DashletView saves is the one login reads back.
         [Fact]
         public void DashletPreferenceIsReadBackAtLoginAsSaved()
         {
@@ -132,7 +132,7 @@ namespace FenleRex.Tests
             Assert.Equal(shown.OrderBy(k => k), dashlets.Where(d => d.Value).Select(d => d.Key).OrderBy(k => k));
         }
 
-        // Job 6: a preference that PHP's serialize() wrote (byte lengths of UTF-8 text, booleans,
+        // A preference that PHP's serialize() wrote (byte lengths of UTF-8 text, booleans,
         // integer keys) is read at login too.
         [Fact]
         public void DashletPreferenceWrittenByPhpIsReadAtLogin()
@@ -148,7 +148,7 @@ namespace FenleRex.Tests
             Assert.Equal(new[] { "MyBugs" }, dashlets.Where(d => d.Value).Select(d => d.Key));
         }
 
-        // Job 5: menu links navigate the main content region by view name; My Account opens the
+        // Menu links navigate the main content region by view name; My Account opens the
         // user's own employee form for editing.
         [Fact]
         public void MainWindowLinksNavigateMainContent()
@@ -165,7 +165,7 @@ namespace FenleRex.Tests
             Assert.Equal(new[] { "AccountsView", "EmployeeView?id=u1&mode=Edit", "AboutView" }, regions.Navigated);
         }
 
-        // Job 9: an error sent by Globals reaches ErrorView's model; MessageView answers its caller.
+        // An error sent by Globals reaches ErrorView's model; MessageView answers its caller.
         [Fact]
         public void ErrorReachesErrorViewAndMessageViewAnswersItsCaller()
         {
@@ -184,7 +184,7 @@ namespace FenleRex.Tests
             Assert.Equal(new[] { "ContactView?messageInfoType=" + AppStrings.Message + "&msg=OK&id=a1", "ContactView?reload=0" }, regions.Navigated);
         }
 
-        // Job 11: Dismiss All asks first; MessageView's OK goes back to the reminder with DismissAll.
+        // Dismiss All asks first; MessageView's OK goes back to the reminder with DismissAll.
         [Fact]
         public void DismissAllAsksMessageViewWhoseOkReturnsDismissAll()
         {
@@ -201,7 +201,7 @@ namespace FenleRex.Tests
             Assert.Equal("ReminderView?messageInfoType=" + AppStrings.Message + "&msg=OK&id=DismissAll", regions.Navigated.Single());
         }
 
-        // Job 2: sign-in matches name and password hash among users not deleted.
+        // Sign-in matches name and password hash among users not deleted.
         [Fact]
         public void WebUserQueryMatchesNameAndHashOfUndeletedUsers()
         {
@@ -212,7 +212,7 @@ namespace FenleRex.Tests
             Assert.Contains("[deleted]", sql);
         }
 
-        // Job 8: each record type the change log names has its query over its own audit table,
+        // Each record type the change log names has its query over its own audit table,
         // filtered by the record and newest first (so PagedCollectionView pages it in SQL).
         [Theory]
         [InlineData("Account", "accounts_audit")]
@@ -230,7 +230,7 @@ namespace FenleRex.Tests
             Assert.Contains("DESC", sql);
         }
 
-        // Job 11: the poll reads planned calls and meetings of the user whose reminder is on, not
+        // The poll reads planned calls and meetings of the user whose reminder is on, not
         // dismissed (-1) and due, also once they have started (shown as overdue).
         [Fact]
         public void ReminderQuerySkipsDismissedAndHeldItems()

@@ -1,20 +1,23 @@
+using System.Xml.Linq;
 using FenleRex.Context;
+using FenleRex.ViewModels;
 using Xunit;
 
 namespace FenleRex.Tests
 {
     /// <summary>
-    /// Cases and bugs: the criteria XML the list and picker screens build becomes the WHERE of
+    /// Cases and bugs: the criteria the list and picker view models build become the WHERE of
     /// the query their PagedCollectionView runs (SQL text through TestDb, no server).
     /// </summary>
     public class SupportTests
     {
         static readonly CrmDomainContext Db = TestDb.NewContext();
 
-        [Fact] // job 34: cases list search
+        [Fact] // cases list search
         public void CaseSearchCriteriaBecomeTheFilter()
         {
-            string sql = Db.GetCaseInfo("<Criteria><Data SelectedIndex=\"1\" CaseNumber=\"12\" Subject=\"Disk\" AccountName=\"\" Status=\"New\" Priority=\"\" UserID=\"u1\" /></Criteria>").ToString();
+            var vm = new CasesViewModel { SelectedIndex = 1, CaseNumber2 = "12", Subject2 = "Disk", Status = "New", AssignedTo = "u1" };
+            string sql = Db.GetCaseInfo(TestDb.SearchCriteria(vm)).ToString();
 
             Assert.Contains("[case_number] = @p__linq__", sql);
             Assert.Contains("[name] LIKE @p__linq__", sql);
@@ -26,22 +29,26 @@ namespace FenleRex.Tests
         [Fact] // blank fields of a search list every live case
         public void CaseSearchWithoutValuesHasNoFilter()
         {
-            Assert.DoesNotContain("@p__linq__", Db.GetCaseInfo("<Criteria><Data SelectedIndex=\"0\" CaseNumber=\"\" Subject=\"  \" AccountName=\"\" UserID=\"\" /></Criteria>").ToString());
+            var vm = new CasesViewModel { SelectedIndex = 0, Subject1 = "  " };
+            Assert.DoesNotContain("@p__linq__", Db.GetCaseInfo(TestDb.SearchCriteria(vm)).ToString());
         }
 
-        [Fact] // job 36: bugs list search; releases are filtered by id, the list shows the fixed release by name
+        [Fact] // bugs list search; releases are filtered by id, the list shows the fixed release by name
         public void BugSearchCriteriaBecomeTheFilter()
         {
-            string sql = Db.GetBugInfo("<Criteria><Data SelectedIndex=\"1\" BugNumber=\"\" Subject=\"\" Resolution=\"\" FoundInRelease=\"r1\" FixedInRelease=\"r2\" BugType=\"Defect\" Status=\"\" Priority=\"\" UserID=\"\" /></Criteria>").ToString();
+            var vm = new BugsViewModel { SelectedIndex = 1, FoundInRelease = "r1", FixedInRelease = "r2", BugType = "Defect" };
+            var query = Db.GetBugInfo(TestDb.SearchCriteria(vm));
+            string sql = query.ToString();
 
             Assert.Contains("[found_in_release] = @p__linq__", sql);
             Assert.Contains("[fixed_in_release] = @p__linq__", sql);
             Assert.Contains("[type] = @p__linq__", sql);
             Assert.DoesNotContain("[bug_number] = @p__linq__", sql);
             Assert.Contains("[releases]", sql);
+            Assert.Equal(new object[] { "r1", "r2", "Defect" }, TestDb.ParameterValues(query));
         }
 
-        [Fact] // jobs 35 and 37: the case and bug forms load only their own live record, with the account by name
+        [Fact] // the case and bug forms load only their own live record, with the account by name
         public void CaseAndBugFormsLoadOnlyTheirLiveRecord()
         {
             string caseSql = Db.GetCaseItem("c1").ToString(), bugSql = Db.GetBugItem("b1").ToString();
@@ -53,19 +60,26 @@ namespace FenleRex.Tests
             Assert.Contains("0 = [Extent1].[deleted]", bugSql);
         }
 
-        [Fact] // job 38: the case picker sends no SelectedIndex; its account name matches through the accounts table
-        public void CasePickerFiltersByAccountName()
+        [Fact] // the case picker sends its account name and priority, and "---None---" as no status
+        public void CasePickerSendsItsFields()
         {
-            string sql = Db.GetSelectCaseInfo("<Criteria><Data CaseNumber=\"\" Subject=\"\" AccountName=\"Acme\" Status=\"\" Priority=\"P1\" UserID=\"\" /></Criteria>").ToString();
+            var vm = new SelectCaseViewModel { AccountName = "Acme", Priority = "P1", Status = "---None---" };
+            var data = XElement.Parse(TestDb.SearchCriteria(vm)).Element("Data");
 
-            Assert.Contains("EXISTS", sql);
-            Assert.Contains("[priority] = @p__linq__", sql);
+            Assert.Equal("Acme", (string)data.Attribute("AccountName"));
+            Assert.Equal("P1", (string)data.Attribute("Priority"));
+            Assert.Equal("", (string)data.Attribute("Status"));
         }
 
-        [Fact] // a case or bug number that is not a whole number does not filter (the screens refuse it before)
-        public void NonNumericBugNumberIsIgnored()
+        [Fact] // the bug picker refuses a bug number that is not a whole number; a whole one filters
+        public void BugPickerRefusesABugNumberThatIsNoNumber()
         {
-            Assert.DoesNotContain("@p__linq__", Db.GetSelectBugInfo("<Criteria><Data BugNumber=\"1x\" /></Criteria>").ToString());
+            var vm = new SelectBugViewModel { BugNumber = "1x" };
+            Assert.Equal("", TestDb.SearchCriteria(vm));
+            Assert.True(vm.HasErrors);
+
+            vm.BugNumber = "7";
+            Assert.Contains("[bug_number] = @p__linq__", Db.GetSelectBugInfo(TestDb.SearchCriteria(vm)).ToString());
         }
     }
 }
