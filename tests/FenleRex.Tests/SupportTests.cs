@@ -13,14 +13,15 @@ namespace FenleRex.Tests
     {
         static readonly CrmDomainContext Db = TestDb.NewContext();
 
-        [Fact] // cases list search
+        [Fact] // cases list search; the account name matches through the accounts table
         public void CaseSearchCriteriaBecomeTheFilter()
         {
-            var vm = new CasesViewModel { SelectedIndex = 1, CaseNumber2 = "12", Subject2 = "Disk", Status = "New", AssignedTo = "u1" };
+            var vm = new CasesViewModel { SelectedIndex = 1, CaseNumber2 = "12", Subject2 = "Disk", AccountName2 = "Acme", Status = "New", AssignedTo = "u1" };
             string sql = Db.GetCaseInfo(TestDb.SearchCriteria(vm)).ToString();
 
             Assert.Contains("[case_number] = @p__linq__", sql);
             Assert.Contains("[name] LIKE @p__linq__", sql);
+            Assert.Contains("EXISTS", sql);
             Assert.Contains("[status] = @p__linq__", sql);
             Assert.Contains("[assigned_user_id] = @p__linq__", sql);
             Assert.DoesNotContain("[priority] = @p__linq__", sql);
