@@ -128,6 +128,7 @@ namespace FenleRex.Tests
                 Assert.Contains(table, sql);
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(sql, @"\[date_start\] >= @p__linq__\d+").Count);
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(sql, @"\[date_start\] < @p__linq__\d+").Count);
+            Assert.Contains("[assigned_user_id] = @p__linq__", sql);
             // Calls and meetings: start, end, then the user as assignee and as attendee; tasks:
             // the user as assignee, then start and end.
             Assert.Equal(new object[] { start, end, "u1", "u1", start, end, "u1", "u1", "u1", start, end }, TestDb.ParameterValues(query));
