@@ -122,6 +122,11 @@ namespace FenleRex.ViewModels
             bw.RunWorkerCompleted += (s, e) =>
             {
                 this.IsBusy = false;
+                if (e.Error != null)
+                {
+                    MessageBox.Show(e.Error.Message, "Login");
+                    return;
+                }
                 // webItem is written on the worker thread and read here. This is safe because
                 // RunWorkerCompleted fires only after DoWork has finished.
                 if (webItem == null)
