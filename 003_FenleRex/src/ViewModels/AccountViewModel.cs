@@ -1186,15 +1186,15 @@ namespace FenleRex.ViewModels
 
             switch (formMode)
             {   
-                // Delete and View return before the reset below. They keep webItem and the field
-                // values until GetItem overwrites them with the loaded record.
+                // Delete and View also reach the reset below, so webItem and the field values
+                // from an earlier record are dropped before GetItem fills in the loaded record.
                 case "Delete":
                     MessageVisibility = Visibility.Visible;
                     GridVisibility1 = GridVisibility2 = GridVisibility3 = GridVisibility4 = false;
                     HistoryVisibility = Visibility.Collapsed;
                     OKButtonVisibility = Visibility.Visible;
                     CancelButtonContent = AppStrings.CancelButton;
-                    return;
+                    break;
 
                 case "View":
                     MessageVisibility = Visibility.Collapsed;
@@ -1202,10 +1202,10 @@ namespace FenleRex.ViewModels
                     HistoryVisibility = Visibility.Visible;
                     OKButtonVisibility = Visibility.Collapsed;
                     CancelButtonContent = AppStrings.CancelButtonContent;
-                    return;
+                    break;
 
-                // Add, Edit and any other mode show all four grids. They then drop the previous
-                // item and blank every field, so nothing from an earlier record carries over.
+                // Add, Edit and any other mode show all four grids. Every mode then drops the
+                // previous item and blanks every field, so nothing from an earlier record carries over.
                 default:
                     MessageVisibility = Visibility.Collapsed;
                     GridVisibility1 = GridVisibility2 = GridVisibility3 = GridVisibility4 = true;
