@@ -794,14 +794,19 @@ namespace FenleRex.ViewModels
                 // This flag feeds CanClickReport, which is why RaiseCanExecuteChanged follows.
                 this.enableReport = false;
                 OnlyMyItems = true;
-                // The query parameter is only refreshed here on the "only my items" path. On the
-                // other path LoadData reuses whatever criteria the last search stored in param, or
-                // the empty string set in the constructor.
+                // The query parameter is refreshed here on the "only my items" path. On the other
+                // path LoadData reuses whatever criteria the last search stored in param, or the
+                // empty string set in the constructor, unless the user filter has to be dropped.
                 param.Value = GetSearchCriteria();
             }
             else
             {
                 this.enableReport = true;
+                if (OnlyMyItems)
+                {
+                    OnlyMyItems = false;
+                    param.Value = GetSearchCriteria();
+                }
             }
             (this.ReportCommand as DelegateCommand).RaiseCanExecuteChanged();
             LoadData();
