@@ -144,10 +144,11 @@ namespace FenleRex.Helpers
 
         private static ScrollBar GetScrollBar(FrameworkElement fe, Orientation orientation)
         {
-            // SingleOrDefault returns null when no bar of this orientation is found, which leaves
-            // the cache empty. It throws when more than one is found, for example when the content
-            // holds a nested ScrollViewer.
-            return fe.FindAllDescendantsOfType<ScrollBar>().Where(s => s.Orientation == orientation).SingleOrDefault();
+            // Returns null when no bar of this orientation is found, which leaves the cache empty.
+            // When more than one is found, for example when the content holds a nested
+            // ScrollViewer, the bar from the viewer's own template is preferred.
+            var bars = fe.FindAllDescendantsOfType<ScrollBar>().Where(s => s.Orientation == orientation).ToList();
+            return bars.FirstOrDefault(s => s.TemplatedParent == fe) ?? bars.FirstOrDefault();
         }
 
         /// <summary>
