@@ -1187,8 +1187,8 @@ namespace FenleRex.ViewModels
 
         /// <summary>
         /// A new person is added with state Add, and their busy times are then fetched. Re-adding a
-        /// person already in the list resets the state to Add, which clears any Delete flag so they
-        /// show again.
+        /// person already in the list clears only the Delete flag and keeps the rest of the state,
+        /// so they show again.
         /// </summary>
         private void AddAttendee(InviteeInfo info)
         {
@@ -1216,7 +1216,7 @@ namespace FenleRex.ViewModels
             }
             else
             {
-                data.State = AttendeeState.Add;
+                data.State &= ~AttendeeState.Delete;
 
                 UpdateSchedule();
             }
