@@ -1527,8 +1527,8 @@ namespace FenleRex.ViewModels
             {
                 return;
             }
-            // Re-adding an attendee that was removed resets its state to Inserted. This drops the
-            // Deleted flag, so the attendee is drawn again.
+            // Re-adding an attendee that was removed clears its Deleted flag and keeps the rest of
+            // its state, so the attendee is drawn again.
             AttendeeData match = attendees.Where(x => x.Info.ParentId == info.Id).FirstOrDefault();
             if (match == null)
             {
@@ -1553,7 +1553,7 @@ namespace FenleRex.ViewModels
             }
             else
             {
-                match.State = AttendeeProc.Inserted;
+                match.State = match.State & ~AttendeeProc.Deleted;
                 UpdateSchedule();
             }
         }
