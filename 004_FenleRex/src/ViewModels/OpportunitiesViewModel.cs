@@ -680,6 +680,8 @@ namespace FenleRex.ViewModels
 				else
 				{
 					enableReport = true;
+					OnlyMyItems = false;
+					param.Value = "";
 					LoadData();
 				}
 
