@@ -30,7 +30,7 @@ namespace FenleRex.Views
         private void calendar1_SelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
             //Change The Main Content to the selected Date
-            if (regionManager == null)
+            if (regionManager == null || !calendar1.SelectedDate.HasValue)
                 return;
 
             //Send the query as parameter
