@@ -120,7 +120,7 @@ namespace FenleRex.ViewModels
             var view = region.GetView("LoginView");
             if (view == null)
             {
-                view = ServiceLocator.Current.GetInstance<LoginView>("LoginView");
+                view = ServiceLocator.Current.GetInstance<LoginView>();
                 region.Add(view, "LoginView");
             }
             region.Activate(view);
