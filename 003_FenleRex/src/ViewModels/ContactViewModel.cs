@@ -696,8 +696,8 @@ namespace FenleRex.ViewModels
         #region Form Handling
         /// <summary>
         /// Sets panel and button visibility from formMode and resets HasOpError for the new
-        /// session. Only the Add/Edit branch drops webItem and clears the fields. View and Delete
-        /// keep them, so GetItem can fill them afterwards.
+        /// session. Add/Edit drops webItem and clears the fields, View clears the fields, and
+        /// Delete keeps them, so GetItem can fill them afterwards.
         /// </summary>
         private void SetupForm()
         {
@@ -723,6 +723,8 @@ namespace FenleRex.ViewModels
                     HistoryVisibility = Visibility.Visible;
                     OKButtonVisibility = Visibility.Collapsed;
                     CancelButtonContent = AppStrings.CancelButtonContent;
+                    // GetEmail fills only the addresses the record has, so an earlier record's are cleared.
+                    Clear();
                     break;
                 default: //Add or Edit, reset
                     MessageVisibility = Visibility.Collapsed;

@@ -1014,6 +1014,8 @@ namespace FenleRex.ViewModels
                     this.HistoryVisibility = Visibility.Visible;
                     this.OKButtonVisibility = Visibility.Collapsed;
                     this.CancelButtonContent = Properties.AppStrings.CancelButtonContent;
+                    // GetEmail fills only the addresses the record has, so an earlier record's are cleared.
+                    Clear();
                     break;
 
                 default:
