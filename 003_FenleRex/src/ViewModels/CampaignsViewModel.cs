@@ -339,6 +339,11 @@ namespace FenleRex.ViewModels
             else
             {
                 this.enableReport = true;
+                if (OnlyMyItems)
+                {
+                    OnlyMyItems = false;
+                    param.Value = GetSearchCriteria();
+                }
             }
             (this.ReportCommand as DelegateCommand).RaiseCanExecuteChanged();
             LoadData();

@@ -653,13 +653,21 @@ namespace FenleRex.ViewModels
                 if (navigationContext.Parameters[AppStrings.OnlyMyItems1] == "1")
                 {
                     // The "only my items" entry disables the report. It builds the criteria
-                    // straight away with OnlyMyItems set. The else branch leaves param.Value as it
-                    // was, so the load reuses the last criteria, or "" the first time.
+                    // straight away with OnlyMyItems set. The else branch drops that user filter and
+                    // otherwise reuses the last criteria, or "" the first time.
                     enableReport = false;
                     OnlyMyItems = true;
                     param.Value = GetSearchCriteria();
                 }
-                else enableReport = true;
+                else
+                {
+                    enableReport = true;
+                    if (OnlyMyItems)
+                    {
+                        OnlyMyItems = false;
+                        param.Value = GetSearchCriteria();
+                    }
+                }
                 ((DelegateCommand)ReportCommand).RaiseCanExecuteChanged();
                 LoadData();
             }

@@ -544,7 +544,7 @@ namespace FenleRex.ViewModels
 
             // A request limited to the user's own leads turns the report off and runs a full
             // validated search. Otherwise the report is enabled and the last criteria are reloaded
-            // unchanged.
+            // without that user filter.
             if (navigationContext.Parameters[AppStrings.OnlyMyItems1] == "1")
             {
                 this.enableReport = false;
@@ -554,6 +554,11 @@ namespace FenleRex.ViewModels
             else
             {
                 this.enableReport = true;
+                if (this.OnlyMyItems)
+                {
+                    this.OnlyMyItems = false;
+                    param.Value = GetSearchCriteria();
+                }
                 this.LoadData();
             }
 

@@ -603,6 +603,11 @@ namespace FenleRex.ViewModels
       else
       {
         enableReport = true;
+        if (this.OnlyMyItems)
+        {
+          this.OnlyMyItems = false;
+          param.Value = GetSearchCriteria();
+        }
         LoadData();
       }
 

@@ -444,6 +444,11 @@ namespace FenleRex.ViewModels
                 else
                 {
                     enableReport = true;
+                    if (OnlyMyItems)
+                    {
+                        OnlyMyItems = false;
+                        param.Value = GetSearchCriteria();
+                    }
                     LoadData();
                 }
 

@@ -362,7 +362,7 @@ namespace FenleRex.ViewModels
             PopulateCombo();
             // When opened for the user's own items, both filter sets are restricted to the current
             // user and searched at once, and the report stays disabled. Otherwise the last filter
-            // is reloaded and the report is enabled.
+            // is reloaded without that user filter and the report is enabled.
             if (navigationContext.Parameters[AppStrings.OnlyMyItems1] == "1")
             {
                 enableReport = false;
@@ -372,6 +372,11 @@ namespace FenleRex.ViewModels
             else
             {
                 enableReport = true;
+                if (OnlyMyItems1 || OnlyMyItems2)
+                {
+                    OnlyMyItems1 = OnlyMyItems2 = false;
+                    param.Value = GetSearchCriteria();
+                }
                 LoadData();
             }
             ((DelegateCommand)ReportCommand).RaiseCanExecuteChanged();            

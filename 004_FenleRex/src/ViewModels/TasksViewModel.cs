@@ -334,7 +334,7 @@ namespace FenleRex.ViewModels
 
             // With OnlyMyItems1 = "1", both tabs are limited to the current user, the search runs
             // at once and the report stays disabled; otherwise the current filters are reloaded
-            // and the report is enabled.
+            // without that user filter and the report is enabled.
             if (navigationContext.Parameters[AppStrings.OnlyMyItems1] == "1")
             {
                 enableReport = false;
@@ -344,6 +344,11 @@ namespace FenleRex.ViewModels
             else
             {
                 enableReport = true;
+                if (OnlyMyItems1 || OnlyMyItems2)
+                {
+                    OnlyMyItems1 = OnlyMyItems2 = false;
+                    param.Value = GetSearchCriteria();
+                }
                 LoadData();
             }
             ((DelegateCommand)ReportCommand).RaiseCanExecuteChanged();
