@@ -89,7 +89,7 @@ namespace FenleRex.Tests
 
         private static string SchemaPath()
         {
-            return Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "..", "005_FenleRex", "src", "Database", "FenleRex.sql");
+            return Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "..", "FenleRex", "Database", "FenleRex.sql");
         }
 
         private static string SourcePath([CallerFilePath] string path = "")
