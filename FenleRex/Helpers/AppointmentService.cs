@@ -370,7 +370,7 @@ namespace FenleRex.Helpers
         public void SubmitChanges(AppointmentViewModel appointment)
         {
             if (SubmitChangesCompleted != null)
-                SubmitChangesCompleted(this, new SubmitChangesCompletedEventArgs(false, (Exception)null));
+                SubmitChangesCompleted(this, new SubmitChangesCompletedEventArgs(false, null));
         }
 
         #endregion

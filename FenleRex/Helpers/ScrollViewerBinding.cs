@@ -166,7 +166,7 @@ namespace FenleRex.Helpers
                 var item = child as T;
                 if (item != null)
                 {
-                    results.Add(item as T);
+                    results.Add(item);
                     if (limitDepthToType)
                     {
                         continue;

@@ -275,7 +275,7 @@ namespace FenleRex.ViewModels
             // The first node is cast to XElement, so the document must start with its root
             // element.
             XElement doc = (XElement)xml_doc.FirstNode;
-            XElement d = doc.XPathSelectElement(@"dashlets") as XElement;
+            XElement d = doc.XPathSelectElement(@"dashlets");
             if (d == null) return;
             
             foreach (XElement dashlet in d.Elements())
@@ -285,7 +285,7 @@ namespace FenleRex.ViewModels
                 // new keys are added.
                 if (dashlets.ContainsKey(name))
                 {
-                    var show = dashlet.XPathSelectElement(@"show") as XElement;
+                    var show = dashlet.XPathSelectElement(@"show");
                     // A dashlet without a "show" element keeps the false value set in
                     // SetupMainPage.
                     if (show != null)

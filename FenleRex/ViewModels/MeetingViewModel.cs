@@ -1581,7 +1581,7 @@ namespace FenleRex.ViewModels
 
             // goodStart is the quarter-hour index of the first visible column, minus one. With
             // ControlViewModel.StartHour 6 that is 24, and it becomes 23 after the decrement.
-            int goodStart = ((int)ControlViewModel.StartHour) * 4;
+            int goodStart = ControlViewModel.StartHour * 4;
             // When the window began the evening before, goodStart is taken back 96 quarter-hours
             // (one day) so that StartTime - goodStart stays positive.
             if (StartTime < goodStart)
