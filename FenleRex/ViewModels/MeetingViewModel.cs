@@ -1207,7 +1207,7 @@ namespace FenleRex.ViewModels
                         match = new AttendeeData
                         {
                             Info = item,
-                            State = 0
+                            State = AttendeeProc.None
                         };
                         match.TimeSlots.Add(slot);
                         attendees.Add(match);
