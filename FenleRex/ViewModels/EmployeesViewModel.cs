@@ -612,10 +612,12 @@ namespace FenleRex.ViewModels
                 return;
             }
 
-            // These values are only set here, so Add is re-checked once isAdmin is known.
+            // These values are only set here, so Add and Edit are re-checked once isAdmin and
+            // userId are known.
             userId = AppHelper.CurrentUser.UserId;
             isAdmin = AppHelper.CurrentUser.IsAdmin;
             ((DelegateCommand)AddCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)EditCommand).RaiseCanExecuteChanged();
 
             LoadData();
         }
