@@ -915,7 +915,11 @@ namespace FenleRex.ViewModels
                 DataContext.InsertCampaigns_audit(item);
             }
 
-            if (webItem.Status != this.Status)
+            // webItem holds null for the placeholder choice while the form holds the first list
+            // entry, so the form's values are compared as MapToEntity stores them.
+            string status = this.Status.Equals(Statuses.FirstOrDefault(), StringComparison.OrdinalIgnoreCase) ? null : this.Status;
+            string campaignType = this.CampaignType.Equals(CampaignTypes.FirstOrDefault(), StringComparison.OrdinalIgnoreCase) ? null : this.CampaignType;
+            if (webItem.Status != status)
             {
                 var item = new campaigns_audit();
                 item.id = Guid.NewGuid().ToString();
@@ -923,13 +927,13 @@ namespace FenleRex.ViewModels
                 item.field_name = "status";
                 item.data_type = "enum";
                 item.before_value_string = webItem.Status;
-                item.after_value_string = this.Status;
+                item.after_value_string = status;
                 item.date_created = dtUTC;
                 item.created_by = userId;
                 DataContext.InsertCampaigns_audit(item);
             }
 
-            if (webItem.CampaignType != this.CampaignType)
+            if (webItem.CampaignType != campaignType)
             {
                 var item = new campaigns_audit();
                 item.id = Guid.NewGuid().ToString();
@@ -937,7 +941,7 @@ namespace FenleRex.ViewModels
                 item.field_name = "campaign_type";
                 item.data_type = "enum";
                 item.before_value_string = webItem.CampaignType;
-                item.after_value_string = this.CampaignType;
+                item.after_value_string = campaignType;
                 item.date_created = dtUTC;
                 item.created_by = userId;
                 DataContext.InsertCampaigns_audit(item);

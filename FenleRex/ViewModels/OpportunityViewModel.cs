@@ -713,7 +713,11 @@ namespace FenleRex.ViewModels
                 audit.created_by = userId;
                 DataContext.InsertOpportunities_audit(audit);
             }
-            if (webItem.OpportunityType != OpportunityType)
+            // webItem holds null for the placeholder choice while the form holds the first list
+            // entry, so the form's values are compared as MapToEntity stores them.
+            string opportunityType = OpportunityType.Equals(OpportunityTypes.FirstOrDefault(), StringComparison.OrdinalIgnoreCase) ? null : OpportunityType;
+            string salesStage = SalesStage.Equals(SalesStages.FirstOrDefault(), StringComparison.OrdinalIgnoreCase) ? null : SalesStage;
+            if (webItem.OpportunityType != opportunityType)
             {
                 opportunities_audit audit = new opportunities_audit();
                 audit.id = Guid.NewGuid().ToString();
@@ -721,7 +725,7 @@ namespace FenleRex.ViewModels
                 audit.field_name = "opportunity_type";
                 audit.data_type = "enum";
                 audit.before_value_string = webItem.OpportunityType;
-                audit.after_value_string = OpportunityType;
+                audit.after_value_string = opportunityType;
                 audit.date_created = dtUTC;
                 audit.created_by = userId;
                 DataContext.InsertOpportunities_audit(audit);
@@ -760,7 +764,7 @@ namespace FenleRex.ViewModels
                 DataContext.InsertOpportunities_audit(audit);
             }
 
-            if (webItem.SalesStage != SalesStage)
+            if (webItem.SalesStage != salesStage)
             {
                 opportunities_audit audit = new opportunities_audit();
                 audit.id = Guid.NewGuid().ToString();
@@ -768,7 +772,7 @@ namespace FenleRex.ViewModels
                 audit.field_name = "sales_stage";
                 audit.data_type = "enum";
                 audit.before_value_string = webItem.SalesStage;
-                audit.after_value_string = SalesStage;
+                audit.after_value_string = salesStage;
                 audit.date_created = dtUTC;
                 audit.created_by = userId;
                 DataContext.InsertOpportunities_audit(audit);
