@@ -679,8 +679,9 @@ namespace FenleRex.ViewModels
 
         /// <summary>
         /// Writes one audit row for each watched field whose value changed, all sharing one user
-        /// and timestamp. Nothing is written for a new bug. The comparison is ordinal, so a null
-        /// and an empty string count as a change.
+        /// and timestamp. Nothing is written for a new bug. Resolution and the releases are compared
+        /// as MapToEntity stores them; the other fields ordinally, so a null and an empty string
+        /// count as a change.
         /// </summary>
         private void CheckAudit(string userId, DateTime dtUTC)
         {
@@ -747,7 +748,12 @@ namespace FenleRex.ViewModels
                 DataContext.InsertBugs_audit(ent);
             }
 
-            if (webItem.Resolution != Resolution)
+            // webItem holds null for the placeholder choice while the form holds "---None---" or
+            // the empty release key, so these values are compared as MapToEntity stores them.
+            string resolution = Resolution == "---None---" ? null : Resolution;
+            string foundInRelease = string.IsNullOrWhiteSpace(FoundInRelease) ? null : FoundInRelease;
+            string fixedInRelease = string.IsNullOrWhiteSpace(FixedInRelease) ? null : FixedInRelease;
+            if (webItem.Resolution != resolution)
             {
                 var ent = new bugs_audit();
                 ent.id = Guid.NewGuid().ToString();
@@ -755,14 +761,14 @@ namespace FenleRex.ViewModels
                 ent.field_name = "resolution";
                 ent.data_type = "enum";
                 ent.before_value_string = webItem.Resolution ;
-                ent.after_value_string = Resolution;
+                ent.after_value_string = resolution;
                 ent.date_created = dtUTC;
                 ent.created_by = userId;
 
                 DataContext.InsertBugs_audit(ent);
             }
 
-            if (webItem.FoundInRelease != FoundInRelease)
+            if (webItem.FoundInRelease != foundInRelease)
             {
                 var ent = new bugs_audit();
                 ent.id = Guid.NewGuid().ToString();
@@ -770,14 +776,14 @@ namespace FenleRex.ViewModels
                 ent.field_name = "found_in_release";
                 ent.data_type = "enum";
                 ent.before_value_string = webItem.FoundInRelease ;
-                ent.after_value_string = FoundInRelease;
+                ent.after_value_string = foundInRelease;
                 ent.date_created = dtUTC;
                 ent.created_by = userId;
 
                 DataContext.InsertBugs_audit(ent);
             }
 
-            if (webItem.FixedInRelease != FixedInRelease)
+            if (webItem.FixedInRelease != fixedInRelease)
             {
                 var ent = new bugs_audit();
                 ent.id = Guid.NewGuid().ToString();
@@ -785,7 +791,7 @@ namespace FenleRex.ViewModels
                 ent.field_name = "fixed_in_release";
                 ent.data_type = "enum";
                 ent.before_value_string = webItem.FixedInRelease;
-                ent.after_value_string = FixedInRelease;
+                ent.after_value_string = fixedInRelease;
                 ent.date_created = dtUTC;
                 ent.created_by = userId;
 
