@@ -834,7 +834,7 @@ namespace FenleRex.Helpers
                 fileStream.Read(attachment, 0, attachment.Length);
                 fileStream.Close();
             }
-            catch (Exception) { }
+            catch (Exception) { attachment = null; }
 
             return attachment;
         }
