@@ -1146,10 +1146,10 @@ namespace FenleRex.Helpers
                                 delimeter = string.Empty;
                                 foreach (PropertyInfo property in properties)
                                 {
-                                    // Each value is wrapped in double quotes with no escaping, so
-                                    // a value that itself holds a quote or line break will shift
-                                    // the columns; a null value writes as "".
-                                    string str = string.Format("{0}\"{1}\"", delimeter, property.GetValue(obj, null));
+                                    // Each value is wrapped in double quotes, and a quote inside it
+                                    // is doubled, so a quote or line break stays in its column; a
+                                    // null value writes as "".
+                                    string str = string.Format("{0}\"{1}\"", delimeter, Convert.ToString(property.GetValue(obj, null)).Replace("\"", "\"\""));
                                     writer.Write(str);
                                     delimeter = ",";
                                 }
