@@ -7,6 +7,7 @@ using Xunit;
 
 namespace FenleRex.Tests
 {
+    [Collection("Session")]
     public class AdminTests
     {
         static readonly CrmDomainContext Db = TestDb.NewContext();
